@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+using GameSparks.Core;
+
+[Serializable]
+public class CraftingEventData
+{
+	public int recipeID;
+}

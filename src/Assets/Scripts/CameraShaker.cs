@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class CameraShaker : MonoBehaviour
+{
+    public Vector3 originalPos;
+    public int shakeAmount;
+    public float interval;
+    public float timer;
+
+    private void Start()
+    {
+        originalPos = gameObject.transform.position;
+    }
+
+    private void Update()
+    {
+        if (shakeAmount != 0)
+        {
+            float a = shakeAmount / 100.0f;
+
+            gameObject.transform.position = new Vector3(originalPos.x + a, originalPos.y, originalPos.z + a * Random.Range(-1, 1));
+
+            if (timer <= 0.0f)
+            {
+                if (shakeAmount < 0)
+                {
+                    shakeAmount = (shakeAmount + 1) * -1;
+                }
+                else
+                {
+                    shakeAmount *= -1;
+                }
+                timer = interval;
+            }
+            else
+            {
+                timer -= Time.deltaTime;
+            }
+        }
+    }
+
+    public void TriggerShake(int size)
+    {
+        shakeAmount = size;
+        interval = 0.5f / shakeAmount;
+        timer = interval;
+    }
+}

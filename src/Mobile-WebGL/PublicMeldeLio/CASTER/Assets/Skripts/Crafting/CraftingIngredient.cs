@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class CraftingIngredient{
+	public int cardTypeID;
+	public int amount;
+	public CraftingIngredient(){
+
+	}
+}
