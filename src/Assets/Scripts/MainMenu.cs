@@ -639,7 +639,7 @@ public class MainMenu : Photon.PunBehaviour
 
             DateTime start = DateTime.UtcNow.Subtract(TimeSpan.FromSeconds(duration));
 
-            long startTimestamp = Utils.Timestamp(start);
+            long startTimestamp = Utils.GetUnixTimeStampFromDate(start);
 
             if (FirstSessionData.firstSession)
             {

@@ -140,6 +140,7 @@ public class GameSparksManager : MonoBehaviour {
 
     public void UpdateTutorialStatus(bool hasFinished,int nextStep){
 
+        DataManager.Instance.TutorialStatusData.Dirty = true;
         LogEventRequest logEventRequest = new LogEventRequest ();
 
         logEventRequest.SetEventKey ("update_tutorial_status");

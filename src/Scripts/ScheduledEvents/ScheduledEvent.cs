@@ -32,7 +32,7 @@ public class ScheduledEvent : IScheduledEvent
     {
         this.creationTime = creationTime;
         this.id = id;
-        Utils.ServerTimeDiffInMilliseconds = this.creationTime - Utils.GetUnixTimeStampForDate(DateTime.UtcNow);
+        Utils.ServerTimeDiffInMilliseconds = this.creationTime - Utils.GetUnixTimeStampFromDate(DateTime.UtcNow);
         DataManager.Instance.ScheduledEvents.Add(this);
     }
 
@@ -68,7 +68,7 @@ public class ScheduledEvent : IScheduledEvent
             OnEventCompleted();
         } else
         {
-            Utils.ServerTimeDiffInMilliseconds = processTime - Utils.GetUnixTimeStampForDate(DateTime.UtcNow);
+            Utils.ServerTimeDiffInMilliseconds = processTime - Utils.GetUnixTimeStampFromDate(DateTime.UtcNow);
             DataManager.Instance.ScheduledEvents.Add(this);
         }
     }
@@ -91,7 +91,7 @@ public class ScheduledEvent : IScheduledEvent
     {
         for (int i = 0; i < data.events.Length; ++i)
         {
-            Utils.ServerTimeDiffInMilliseconds = data.requestTime - Utils.GetUnixTimeStampForDate(DateTime.UtcNow);
+            Utils.ServerTimeDiffInMilliseconds = data.requestTime - Utils.GetUnixTimeStampFromDate(DateTime.UtcNow);
             var e = data.events[i];
             ScheduledEventType eventType = (ScheduledEventType)e.eventType;
             switch (eventType)

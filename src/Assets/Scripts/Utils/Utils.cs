@@ -6,6 +6,36 @@ namespace Melmera.Utils
 {
     public class Utils
     {
+        /// <summary>
+        /// Difference of the server's clock to this device's clock, learnt from the server's answers.
+        /// </summary>
+        public static long ServerTimeDiffInMilliseconds;
+
+        /// <summary>
+        /// The server's time in Unix milliseconds: this device's clock corrected by the difference.
+        /// </summary>
+        public static long ServerTime
+        {
+            get { return GetUnixTimeStampFromDate(DateTime.UtcNow) + ServerTimeDiffInMilliseconds; }
+        }
+
+        /// <summary>
+        /// Scales per-frame lerp factors (tuned for 60 frames a second) to the frame's time.
+        /// </summary>
+        public static float TimeScale
+        {
+            get { return Time.deltaTime * 60f; }
+        }
+
+        /// <summary>
+        /// Marks a labelled point in the editor's gizmos (gizmos cannot draw the text itself).
+        /// </summary>
+        public static void DrawGizmoString(string text, Vector3 position, Color color)
+        {
+            Gizmos.color = color;
+            Gizmos.DrawWireSphere(position, 0.05f);
+        }
+
         public static void DestroyAllChildren(GameObject container)
         {
             List<GameObject> children = new List<GameObject>();

@@ -262,6 +262,7 @@ public class TutorialAnimationController : MonoBehaviour
 [System.Serializable]
 public class TutorialConfig
 {
+    [SerializeField]
     private List<int> giftedCards;
     public int nextMapID;
 

@@ -89,6 +89,11 @@ public class ActionsController : TrueSyncBehaviour
         commandsQueue.Enqueue(new RegisterPlayerNameCommand(player.PlayerID, playerName));
     }
 
+    public void RegisterPlayerLeaderboardData(LeaderboardEntryData entry)
+    {
+        commandsQueue.Enqueue(new RegisterPlayerLeaderboardDataCommand(player.PlayerID, entry));
+    }
+
     public override void OnSyncedStart()
     {
         this.commandsQueue = new Queue<PlayerCommand>();

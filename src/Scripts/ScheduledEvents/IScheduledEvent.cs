@@ -1,0 +1,11 @@
+/// <summary>
+/// An event that the server schedules for the player and completes when its time is up.
+/// </summary>
+public interface IScheduledEvent
+{
+    void Schedule();
+
+    void ProcessEvent();
+
+    long RemainingTime { get; }
+}
