@@ -120,6 +120,7 @@ public static class MenuSceneBuilder
     private static void MenuToggle(Transform parent, string name, MainMenu.MainViews view, ToggleGroup group)
     {
         Toggle toggle = Build.UI(name, parent).AddComponent<Toggle>();
+        toggle.isOn = view == MainMenu.MainViews.ARENA;
         toggle.group = group;
         toggle.gameObject.AddComponent<MenuToggle>().openedView = view;
     }

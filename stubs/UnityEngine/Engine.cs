@@ -14,7 +14,7 @@ namespace UnityEngine
         /// <summary>The fixed length of a frame, in seconds.</summary>
         public const float FrameTime = 1f / 30f;
 
-        /// <summary>Exceptions thrown by scripts; like Unity, the engine logs them and goes on.</summary>
+        /// <summary>Exceptions thrown by scripts; like Unity, the engine logs them (UNITY_LOG=1) and goes on.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
         private static readonly List<GameObject> objects = new List<GameObject>();
@@ -170,7 +170,7 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 Exceptions.Add(e.InnerException);
-                Console.Error.WriteLine(mb.GetType().Name + "." + message + ": " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim());
+                Debug.Log(mb.GetType().Name + "." + message + ": " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim());
             }
         }
 

@@ -35,6 +35,21 @@ public abstract class World
         return go == null ? null : go.GetComponent<UnityEngine.UI.Text>().text;
     }
 
+    /// <summary>An account made earlier (through the server's client API), signed out again.</summary>
+    protected static GameSparks.Api.PlayerRecord ExistingPlayer(string user, bool tutorialDone = true, string password = "secret")
+    {
+        new GameSparks.Api.Requests.RegistrationRequest().SetUserName(user).SetDisplayName(user).SetPassword(password).Send(response => { });
+        GameSparks.Core.GS.Reset();
+        GameSparks.Api.PlayerRecord record = GameSparks.Api.GameSparksServer.Instance.FindPlayerByName(user);
+        record.TutorialHasFinished = tutorialDone ? 1 : 0;
+        return record;
+    }
+
+    protected static void Login(string user, string password = "secret")
+    {
+        Do("fill UserNameInput " + user, "fill PasswordInput " + password, "press LoginButton", "wait 1");
+    }
+
     protected static void Register(string user, string password = "secret")
     {
         Do("fill UserNameInput " + user, "fill PasswordInput " + password, "press RegisterButton", "wait 1");
