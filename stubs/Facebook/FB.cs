@@ -27,6 +27,11 @@ namespace Facebook.Unity
         {
         }
 
+        internal static void Reset()
+        {
+            IsInitialized = false;
+        }
+
         public static class Mobile
         {
             public static void FetchDeferredAppLinkData(FacebookDelegate<IAppLinkResult> callback)

@@ -298,6 +298,7 @@ namespace UnityEngine
             PhotonNetwork.Reset();
             TrackingServer.Reset();
             NotificationController.Reset();
+            Facebook.Unity.FB.Reset();
             TrueSync.TrueSyncManager.Reset();
             Analytics.Analytics.Events.Clear();
         }

@@ -59,7 +59,7 @@ public class MatchmakingTests : World, IDisposable
         Do("wait 10");
 
         Assert.True(InGame);
-        Assert.Contains(new[] { "Twin Rivers", "Crossroads" }, n => n == MapName);
+        Assert.Contains(MapName, new[] { "Twin Rivers", "Crossroads" });
         Assert.NotNull(Opponent);
         Assert.Contains(Opponent.player.Name, JObject.Parse(Build.Data("mod.json"))["aiNameList"].Values<string>());
         Assert.Equal(Opponent.player.Name, TextOf("Player2Name"));
@@ -119,7 +119,7 @@ public class MatchmakingTests : World, IDisposable
         Do("press VsAIButton", "wait 1");
 
         Assert.True(InGame);
-        Assert.Contains(new[] { "Twin Rivers", "Crossroads" }, n => n == MapName);
+        Assert.Contains(MapName, new[] { "Twin Rivers", "Crossroads" });
         Assert.Equal("Sergeant Enpeacee", Opponent.player.Name);
         Assert.Equal("Sergeant Enpeacee", TextOf("Player2Name"));
     }
