@@ -13,6 +13,6 @@ public class AccountTests : World
         Assert.Equal(15, record.Deck.Count);
         Assert.True(NotificationController.Instance.Scheduled.ContainsKey(1));
         Assert.True(TutorialController.Instance.TutorialEnabled);
-        Assert.Equal("Welcome, commander!", TextOf("SpeechBubble").Length > 0 ? "Welcome, commander!" : null);
+        Assert.Equal("Basic Training", GameStateManager.instance.gameState.MapConfig.mapName);
     }
 }

@@ -72,21 +72,6 @@ public class AroundTests : World
     }
 
     [Fact]
-    public void AWonTutorialMapIsTrackedWithItsPerformance()
-    {
-        Register("ann");
-        Do("wait 3", "press ContinueButton", "wait 3", "press ContinueButton", "drag HandCard(Clone)#1 T1A",
-           "wait 3", "press ContinueButton", "wait 3", "press ContinueButton", "drag T1A T1B",
-           "wait 3", "press ContinueButton", "wait 60");
-
-        JObject step = Only("e2data-tutorial", "step");
-        Assert.Equal(GameSparksServer.Instance.FindPlayerByName("ann").UserId, (string)step["playerID"]);
-        Assert.Equal("Basic Training", (string)step["map"]);
-        Assert.Equal("True", (string)step["success"]);
-        Assert.NotNull(Only("e2data-performance", "fps")["avgFPS"]);
-    }
-
-    [Fact]
     public void LoginSchedulesTheDailyReminder()
     {
         LoggedIn();
@@ -118,6 +103,25 @@ public class AroundTests : World
         Assert.Empty(TrackingServer.Find("e2data-balancing", "match"));
         Assert.DoesNotContain(1, bob.Cards);
         Assert.Empty(UnityEngine.Analytics.Analytics.Events);
+    }
+
+    [Fact]
+    public void DebugControllerCleansTheDeviceAndDealsTheDebugDeck()
+    {
+        Engine.Reset();
+        PlayerPrefs.SetString("deckbob", "{\"deck\":[1]}");
+        GameObject debug = new GameObject("DebugController");
+        debug.SetActive(false);
+        DebugController controller = debug.AddComponent<DebugController>();
+        Build.Set(controller, "cleanStart", true);
+        Build.Set(controller, "isGameScene", true);
+        debug.SetActive(true);
+        Program.Start();
+
+        Assert.False(PlayerPrefs.HasKey("deckbob"));
+        Assert.Same(controller, DebugController.Instance);
+        Assert.Equal(Mod.Instance.GetAllCards.Count, Mod.Instance.StoredDeck.Count);
+        Assert.Empty(Mod.Instance.GetForcedGifts());
     }
 
     [Fact]

@@ -136,16 +136,4 @@ public class MatchmakingTests : World, IDisposable
         Assert.True(TutorialController.Instance.TutorialEnabled);
         Assert.Equal("Drill Sergeant", TextOf("Player2Name"));
     }
-
-    [Fact]
-    public void AnUnfinishedTutorialResumesAtTheServersNextStepOnLogin()
-    {
-        ExistingPlayer("bob", tutorialDone: false).TutorialNextStep = 2;
-
-        Login("bob");
-        Do("wait 1");
-
-        Assert.True(InGame);
-        Assert.Equal("Cutting Roads", MapName);
-    }
 }

@@ -45,8 +45,12 @@ public class TutorialTests : World
         Do("wait 60");
 
         Assert.Equal("Victory", TextOf("ResultText"));
-        Assert.Single(TrackingServer.Find("e2data-tutorial", "step"));
         PlayerRecord ann = GameSparksServer.Instance.FindPlayerByName("ann");
+        Newtonsoft.Json.Linq.JObject step = Assert.Single(TrackingServer.Find("e2data-tutorial", "step"));
+        Assert.Equal(ann.UserId, (string)step["playerID"]);
+        Assert.Equal("Basic Training", (string)step["map"]);
+        Assert.Equal("True", (string)step["success"]);
+        Assert.NotNull(Assert.Single(TrackingServer.Find("e2data-performance", "fps"))["avgFPS"]);
         Assert.Contains(2, ann.Cards);
         Do("press ResultButton", "wait 0.5");
         Assert.Equal("Cutting Roads", GameStateManager.instance.gameState.MapConfig.mapName);
