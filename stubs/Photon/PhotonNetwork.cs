@@ -30,7 +30,6 @@ public static class PhotonNetwork
     private static int roomCount;
 
     public static bool connected { get; private set; }
-    public static bool insideLobby { get; private set; }
     public static bool automaticallySyncScene { get; set; }
     public static Room room { get; private set; }
 
@@ -71,9 +70,7 @@ public static class PhotonNetwork
             IsOpen = true,
             CustomProperties = roomOptions.CustomRoomProperties ?? new ExitGames.Client.Photon.Hashtable()
         };
-        insideLobby = false;
         pending.Enqueue(("OnLeftLobby", new object[0]));
-        pending.Enqueue(("OnJoinedRoom", new object[0]));
         return true;
     }
 
@@ -97,7 +94,6 @@ public static class PhotonNetwork
 
     private static void JoinLobby()
     {
-        insideLobby = true;
         pending.Enqueue(("OnJoinedLobby", new object[0]));
     }
 
@@ -115,7 +111,6 @@ public static class PhotonNetwork
     {
         pending.Clear();
         connected = false;
-        insideLobby = false;
         room = null;
         roomCount = 0;
     }

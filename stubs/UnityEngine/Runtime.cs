@@ -10,20 +10,17 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return time; } }
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float delta)
         {
             deltaTime = delta;
             time += delta;
-            frameCount++;
         }
 
         internal static void Reset()
         {
             time = 0f;
             deltaTime = 0f;
-            frameCount = 0;
         }
     }
 
@@ -45,7 +42,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 

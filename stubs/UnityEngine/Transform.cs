@@ -26,20 +26,15 @@ namespace UnityEngine
             get { return parentValue == null ? this : parentValue.root; }
         }
 
-        public Vector3 position
-        {
-            get { return parentValue == null ? localPosition : parentValue.position + localPosition; }
-            set { localPosition = parentValue == null ? value : value - parentValue.position; }
-        }
-
         public int childCount
         {
             get { return children.Count; }
         }
 
-        public Transform GetChild(int index)
+        public Vector3 position
         {
-            return children[index];
+            get { return parentValue == null ? localPosition : parentValue.position + localPosition; }
+            set { localPosition = parentValue == null ? value : value - parentValue.position; }
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
