@@ -367,7 +367,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.Name != "children" && f.Name != "<parent>k__BackingField" && f.Name != "parentValue")
+                    if (f.Name != "children" && f.Name != "parentValue")
                     {
                         f.SetValue(to, f.GetValue(from));
                     }
