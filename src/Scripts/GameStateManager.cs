@@ -112,10 +112,7 @@ public class GameStateManager : TrueSyncBehaviour
     /// </summary>
     public void LoadMap(MapConfig mapConfig)
     {
-        if (TutorialController.Instance != null)
-        {
-            TutorialController.Instance.TutorialEnabled = mapConfig.IsTutorialMap;
-        }
+        TutorialController.Instance.TutorialEnabled = mapConfig.IsTutorialMap;
 
         if (!mapPrefabs.ContainsKey(mapConfig))
         {
@@ -170,7 +167,7 @@ public class GameStateManager : TrueSyncBehaviour
     public override void OnSyncedUpdate()
     {
         GameMap map = GetMap();
-        if (IsPaused || gameOver || map == null || gameState.MapConfig == null)
+        if (IsPaused || gameOver)
         {
             return;
         }

@@ -92,12 +92,13 @@ public static class GameSceneBuilder
         {
             cities.Add(Build.Obj((string)city["name"], root.transform, (float)city["x"], (float)city["z"]).AddComponent<City>());
         }
+        // a prefab first, so that its cities' names find these cities, not those of an earlier load
+        Build.Prefab(root);
         int i = 0;
         foreach (JToken city in map["cities"])
         {
             JsonUtility.FromJsonOverwrite(city["city"].ToString(), cities[i++]);
         }
-        Build.Prefab(root);
     }
 
     private static ConnectionView ConnectionPrefab()

@@ -1,6 +1,7 @@
 // Stand-in for the GameSparks server: an in-memory server behind the GameSparks SDK stand-in.
 // It stores players (account, cards, deck, tutorial status, leaderboard entry, account data,
-// scheduled events) and the mod version, and answers requests from that stored state.
+// scheduled events) and the mod version, and answers requests from that stored state. The mod
+// version starts at the environment variable GS_MOD_VERSION, 0 when it is unset.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,12 +37,7 @@ namespace GameSparks.Api
             GS.ClearPending();
         }
 
-        public int ModVersion { get; set; }
-
-        public IList<PlayerRecord> Players
-        {
-            get { return players.AsReadOnly(); }
-        }
+        public int ModVersion { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("GS_MOD_VERSION"), out int version) ? version : 0;
 
         public PlayerRecord SignedInPlayer { get; private set; }
 
@@ -66,14 +62,12 @@ namespace GameSparks.Api
             RegistrationResponse response = new RegistrationResponse { NewPlayer = false };
             if (string.IsNullOrEmpty(userName) || FindPlayerByName(userName) != null)
             {
-                response.HasErrors = true;
                 return response;
             }
             PlayerRecord player = new PlayerRecord("player-" + (players.Count + 1), userName, displayName ?? userName, password);
             players.Add(player);
             SignedInPlayer = player;
             response.NewPlayer = true;
-            response.UserId = player.UserId;
             return response;
         }
 

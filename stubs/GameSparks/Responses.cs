@@ -7,9 +7,7 @@ namespace GameSparks.Api.Responses
 {
     public class RegistrationResponse
     {
-        public bool HasErrors { get; internal set; }
         public bool? NewPlayer { get; internal set; }
-        public string UserId { get; internal set; }
     }
 
     public class AuthenticationResponse

@@ -118,6 +118,17 @@ namespace UnityEngine
         public void Play(string stateName) { state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo(state); }
 
+        /// <summary>The state and the parameters that the game set (look prints them).</summary>
+        internal string Shown()
+        {
+            string shown = state;
+            foreach (KeyValuePair<string, float> p in Parameters)
+            {
+                shown += p.Value == 0f ? string.Empty : p.Value == 1f ? " " + p.Key : " " + p.Key + "=" + p.Value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return shown.Trim();
+        }
+
         private Dictionary<string, float> Parameters
         {
             get
@@ -137,11 +148,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip lastPlayed;
-
         public void PlayOneShot(AudioClip clip)
         {
-            lastPlayed = clip;
         }
     }
 

@@ -14,9 +14,6 @@ namespace UnityEngine
         /// <summary>The fixed length of a frame, in seconds.</summary>
         public const float FrameTime = 1f / 30f;
 
-        /// <summary>Exceptions thrown by scripts; like Unity, the engine logs them (UNITY_LOG=1) and goes on.</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Object> toDestroy = new List<Object>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
@@ -169,9 +166,14 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Exceptions.Add(e.InnerException);
-                Debug.Log(mb.GetType().Name + "." + message + ": " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim());
+                LogException(mb.GetType().Name + "." + message, e.InnerException);
             }
+        }
+
+        /// <summary>Like Unity, logs an exception thrown by a script (UNITY_LOG=1), and the game goes on.</summary>
+        internal static void LogException(string where, Exception e)
+        {
+            Debug.Log(where + ": " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
         }
 
         /// <summary>Awakes (once) and enables the behaviours of an object tree that has become active.</summary>
@@ -287,7 +289,6 @@ namespace UnityEngine
             }
             objects.Clear();
             toDestroy.Clear();
-            Exceptions.Clear();
             sceneToLoad = null;
             Time.Reset();
             Input.EndFrame();

@@ -173,21 +173,43 @@ namespace UnityEngine
                 Out.WriteLine("? " + name + " is disabled");
                 return;
             }
-            if (selectable is Button button)
+            Handle("press " + name, () =>
             {
-                button.onClick.Invoke();
+                if (selectable is Button button)
+                {
+                    button.onClick.Invoke();
+                }
+                else if (selectable is Toggle toggle)
+                {
+                    toggle.isOn = toggle.group != null || !toggle.isOn;
+                }
+            });
+        }
+
+        /// <summary>Runs an input handler; like Unity's event system, an exception is logged and the game goes on.</summary>
+        private static void Handle(string what, Action handler)
+        {
+            try
+            {
+                handler();
             }
-            else if (selectable is Toggle toggle)
+            catch (Exception e)
             {
-                toggle.isOn = toggle.group != null || !toggle.isOn;
+                Engine.LogException(what, e);
             }
         }
 
         private static IEnumerable<bool> Drag(string from, string to)
         {
             GameObject source = Find(from);
-            Vector3 start = PointOf(from, source);
-            Vector3 end = PointOf(to, Find(to));
+            Vector3? startPoint = PointOf(from, source);
+            Vector3? endPoint = PointOf(to, Find(to));
+            if (startPoint == null || endPoint == null)
+            {
+                yield break;
+            }
+            Vector3 start = startPoint.Value;
+            Vector3 end = endPoint.Value;
             PointerEventData data = new PointerEventData { position = start };
             Input.SetMouse(start, true);
             Send<IPointerDownHandler>(source, h => h.OnPointerDown(data));
@@ -204,7 +226,7 @@ namespace UnityEngine
             Input.SetMouse(end, false);
             foreach (IDropHandler drop in Object.FindObjectsOfType<Behaviour>().OfType<IDropHandler>().ToList())
             {
-                drop.OnDrop(data);
+                Handle("drop", () => drop.OnDrop(data));
             }
             Send<IEndDragHandler>(source, h => h.OnEndDrag(data));
             yield return true;
@@ -220,19 +242,24 @@ namespace UnityEngine
             {
                 if (c is T handler)
                 {
-                    call(handler);
+                    Handle(typeof(T).Name, () => call(handler));
                 }
             }
         }
 
-        private static Vector3 PointOf(string spec, GameObject go)
+        private static Vector3? PointOf(string spec, GameObject go)
         {
             if (go != null)
             {
                 return ScreenPoint(go);
             }
             string[] xy = spec.Split(',');
-            return new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                return new Vector3(x, y, 0f);
+            }
+            Out.WriteLine("? nothing on the screen named " + spec);
+            return null;
         }
 
         /// <summary>Where an object is on the screen: UI objects live in screen points, others are seen by the main camera.</summary>
@@ -353,6 +380,17 @@ namespace UnityEngine
                     return "input  " + label + ": " + field.text;
                 case Image image when image.IsBar:
                     return "bar    " + label + " " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
+                case Image image when image.enabled && Hex(image.color) != "#FFFFFF":
+                    return "image  " + label + ": " + Hex(image.color);
+                case SpriteRenderer sprite:
+                    Vector3 scale = sprite.transform.localScale;
+                    return "sprite " + label + ": " + (sprite.sprite == null ? "-" : sprite.sprite.name) + " " + Hex(sprite.color) + " " + scale.x.ToString("0.00", CultureInfo.InvariantCulture) + "x" + scale.y.ToString("0.00", CultureInfo.InvariantCulture);
+                case Animator animator when animator.enabled:
+                    return "anim   " + label + ": " + animator.Shown();
+                case TextMesh mesh when !string.IsNullOrEmpty(mesh.text):
+                    return "text   " + label + ": " + mesh.text;
+                case ParticleSystem effect when effect.isPlaying:
+                    return "effect " + label;
                 case Collider _:
                 case IBeginDragHandler _:
                     Vector3 p = ScreenPoint(comp.gameObject);
@@ -360,6 +398,12 @@ namespace UnityEngine
                 default:
                     return null;
             }
+        }
+
+        private static string Hex(Color c)
+        {
+            Func<float, string> hex = v => Mathf.RoundToInt(Mathf.Clamp01(v) * 255).ToString("X2");
+            return "#" + hex(c.r) + hex(c.g) + hex(c.b) + (hex(c.a) == "FF" ? string.Empty : hex(c.a));
         }
     }
 }

@@ -117,10 +117,6 @@ namespace UnityEngine
         internal bool isAsset;
         private Transform transformValue;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }

@@ -26,8 +26,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Space, Return, Escape,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        Space, A, M, N, S
     }
 
     public static class Input

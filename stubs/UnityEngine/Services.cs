@@ -1,8 +1,9 @@
 // Stand-ins for Unity services: JsonUtility (handed on to Newtonsoft.Json with Unity's field rules),
-// SceneManager, Unity Analytics (keeps the events), and WWW (no network: each post goes to the
+// SceneManager, Unity Analytics (keeps and prints the events), and WWW (no network: each post goes to the
 // in-process TrackingServer below, a small replacement of the game's tracking server).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
@@ -121,7 +122,6 @@ namespace UnityEngine
     {
         public string error { get; private set; }
         public string data { get; private set; }
-        public bool isDone { get { return true; } }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -168,8 +168,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public static class SceneManager
@@ -201,7 +200,7 @@ namespace UnityEngine.Analytics
         Ok
     }
 
-    /// <summary>Unity Analytics: the events are kept, not sent.</summary>
+    /// <summary>Unity Analytics: the events are kept and printed, not sent.</summary>
     public static class Analytics
     {
         public static readonly List<(string name, IDictionary<string, object> data)> Events = new List<(string, IDictionary<string, object>)>();
@@ -209,6 +208,7 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add((customEventName, eventData));
+            Console.WriteLine("[analytics " + customEventName + "] " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
             return AnalyticsResult.Ok;
         }
     }

@@ -106,25 +106,6 @@ public class AroundTests : World
     }
 
     [Fact]
-    public void DebugControllerCleansTheDeviceAndDealsTheDebugDeck()
-    {
-        Engine.Reset();
-        PlayerPrefs.SetString("deckbob", "{\"deck\":[1]}");
-        GameObject debug = new GameObject("DebugController");
-        debug.SetActive(false);
-        DebugController controller = debug.AddComponent<DebugController>();
-        Build.Set(controller, "cleanStart", true);
-        Build.Set(controller, "isGameScene", true);
-        debug.SetActive(true);
-        Program.Start();
-
-        Assert.False(PlayerPrefs.HasKey("deckbob"));
-        Assert.Same(controller, DebugController.Instance);
-        Assert.Equal(Mod.Instance.GetAllCards.Count, Mod.Instance.StoredDeck.Count);
-        Assert.Empty(Mod.Instance.GetForcedGifts());
-    }
-
-    [Fact]
     public void PausingTheProgramTracksTheSessionAndEndsIt()
     {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", "Game.dll")

@@ -24,6 +24,17 @@ public class LoginTests : World
     }
 
     [Fact]
+    public void ARequestRefusedBeforeLoginDoesNotBlockTheLogin()
+    {
+        ExistingPlayer("bob");
+        Do("press ProfileButton", "wait 1");
+
+        Login("bob");
+
+        Assert.True(ArenaShown());
+    }
+
+    [Fact]
     public void WrongPasswordShowsTheErrorAndKeepsTheLoginPanel()
     {
         ExistingPlayer("bob");

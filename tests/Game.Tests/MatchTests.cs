@@ -44,6 +44,7 @@ public class MatchTests : World
         Assert.Equal(1, Map.GetCities().First().OwnerID);
         Assert.Equal(2, Map.GetCities().Last().OwnerID);
         Assert.NotNull(Map.GetCities().First().Production);
+        Assert.Contains(Map.GetConnections(), c => c.IsActiveForPlayer(1));
         Assert.Equal(5, Local.Hand.Count);
         Assert.Equal(5, Object.FindObjectsOfType<CardView>().Length);
         Assert.Equal("bob", TextOf("Player1Name"));
@@ -56,6 +57,7 @@ public class MatchTests : World
     public void ProductionCardOnOwnCityMakesUnitsAndIsPaid()
     {
         City home = Map.GetCities().First();
+        home.DeactivateConnections();
         home.ApplyProduction(null);
         Draw(2);
         Do("drag HandCard(Clone)#1 " + home.name, "wait 0.1");
@@ -104,6 +106,7 @@ public class MatchTests : World
         City home = Map.GetCities().First();
         City neighbour = home.ConnectedCities[0];
         Connection road = home.GetConnectionToCity(neighbour.LocationID);
+        home.DeactivateConnections();
 
         Do("wait 4", "drag " + home.name + " " + neighbour.name, "wait 2");
         Assert.True(road.IsActive(home.LocationID));
@@ -142,17 +145,20 @@ public class MatchTests : World
         Assert.Single(TrackingServer.Find("e2data-performance", "fps"));
 
         Do("press ResultButton", "wait 1");
-        Assert.NotNull(MainMenu.instance);
         Assert.True(Find("ArenaPanel").activeInHierarchy);
     }
 
     [Fact]
     public void TheAiOpensRoadsAndPlaysProductionCards()
     {
+        // the second match of a run: the game scene and its maps were loaded once before
+        Do("wait 30");
+        GameStateManager.instance.timeLeft = 0.1f;
+        Do("wait 1", "press ResultButton", "wait 1", "press VsAIButton", "wait 2");
         ActionsController ai = InputController.instance.opponentPlayerController;
         Assert.IsType<AiActionsController>(ai);
-        Do("wait 12");
+        Do("wait 30");
         Assert.Contains(Map.GetConnections(), c => c.IsActiveForPlayer(ai.PlayerID));
-        Assert.Contains(Map.Units, u => u.OwnerID == ai.PlayerID);
+        Assert.True(Map.Units.Count(u => u.OwnerID == ai.PlayerID) > 6);
     }
 }

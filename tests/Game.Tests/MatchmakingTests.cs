@@ -67,24 +67,14 @@ public class MatchmakingTests : World, IDisposable
     }
 
     [Fact]
-    public void CancelledSearchStaysInTheMenu()
+    public void ACancelledSearchStaysInTheMenuAndANewOneStillEndsInAnAiMatch()
     {
         LoggedIn();
-        Do("press FindOpponentButton", "wait 0.1");
-
-        Do("press CancelSearchButton", "wait 12");
+        Do("press FindOpponentButton", "wait 0.1", "press CancelSearchButton", "wait 12");
 
         Assert.False(InGame);
         Assert.Null(Find("SearchingOpponentPanel"));
-        Assert.NotNull(Find("FindOpponentButton"));
         Assert.Null(PhotonNetwork.room);
-    }
-
-    [Fact]
-    public void ASearchAfterACancelledOneStillEndsInAnAiMatch()
-    {
-        LoggedIn();
-        Do("press FindOpponentButton", "wait 0.1", "press CancelSearchButton", "wait 1");
 
         Do("press FindOpponentButton", "wait 11");
 

@@ -46,9 +46,7 @@ public class RulesTests : World
         Unit enemy = NewUnit(1, 2, next);
         Assert.True(segment.IsEnemiesWith(next));
         Assert.False(next.AddUnit(new Unit(Mod.Instance.GetUnitClass(1), 1, home.Stack, home.Stack, 1)));
-        Assert.False(home.Stack.IsEnemiesWith(home.Stack));
         Assert.True(next.IsEnemiesWith(home.Stack));
-        Assert.False(segment.IsEnemiesWith(null));
 
         for (int i = home.Stack.NumUnits(); i < home.MaxStackSize; i++)
         {

@@ -91,7 +91,7 @@ public class TutorialTests : World
         Assert.Equal("Victory", TextOf("ResultText"));
         Do("press ResultButton", "wait 1");
         Assert.Equal(1, cid.TutorialHasFinished);
-        Assert.NotNull(MainMenu.instance);
+        Assert.NotNull(Find("FindOpponentButton"));
     }
 
     [Fact]

@@ -150,7 +150,7 @@ public class UnitStack
     /// </summary>
     public bool IsEnemiesWith(UnitStack stack)
     {
-        if (stack == null || stack == this || OwnerID < 0)
+        if (stack == null || OwnerID < 0)
         {
             return false;
         }
@@ -167,7 +167,7 @@ public class UnitStack
     public virtual List<UnitStack> GetEnemyUnitsAround()
     {
         List<UnitStack> result = new List<UnitStack>();
-        if (!IsInCity || city.Connections == null)
+        if (!IsInCity)
         {
             return result;
         }

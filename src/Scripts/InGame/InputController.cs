@@ -133,15 +133,10 @@ public class InputController : TrueSyncBehaviour
 
     public City GetCityAtMouse()
     {
-        GameMap map = GameStateManager.GetMap();
-        if (map == null || map.GetCities() == null)
-        {
-            return null;
-        }
         Vector3 point = PointerOnMap();
         City nearest = null;
         float nearestDistance = float.MaxValue;
-        foreach (City city in map.GetCities())
+        foreach (City city in GameStateManager.GetMap().GetCities())
         {
             float distance = Vector3.Distance(point, city.transform.position);
             if (distance <= city.CityRadius && distance < nearestDistance)

@@ -3,9 +3,4 @@
 /// </summary>
 public interface IScheduledEvent
 {
-    void Schedule();
-
-    void ProcessEvent();
-
-    long RemainingTime { get; }
 }

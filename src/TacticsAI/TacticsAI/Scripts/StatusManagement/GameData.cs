@@ -77,6 +77,7 @@ public class GameData<T> {
             else
             {
                 Debug.Log("There are errors ");
+                this.waitingForResponse = false;
             }
         });
     }

@@ -12,16 +12,6 @@ public class ApplyCardToConnectionCommand : PlayerCommand
         this.connectionID = connectionID;
     }
 
-    public int CardTypeID
-    {
-        get { return cardTypeID; }
-    }
-
-    public int ConnectionID
-    {
-        get { return connectionID; }
-    }
-
     protected override bool Execute()
     {
         Player player = GetPlayer();

@@ -24,11 +24,6 @@ public class EstablishConnectionCommand : PlayerCommand
 
     protected override bool Execute()
     {
-        Connection connection = GameStateManager.GetMap().GetCityByID(source).GetConnectionToCity(target);
-        if (connection == null)
-        {
-            return false;
-        }
-        return connection.Activate(GetPlayer(), source, target);
+        return GameStateManager.GetMap().GetCityByID(source).GetConnectionToCity(target).Activate(GetPlayer(), source, target);
     }
 }

@@ -11,11 +11,6 @@ public abstract class PlayerCommand
     /// </summary>
     private int playerID;
 
-    /// <summary>
-    /// The id this command is sent by, 0 until it is initialized.
-    /// </summary>
-    private int hashId;
-
     protected PlayerCommand(int playerID)
     {
         this.playerID = playerID;
@@ -26,18 +21,12 @@ public abstract class PlayerCommand
         get { return playerID; }
     }
 
-    public int HashId
-    {
-        get { return hashId; }
-    }
-
     /// <summary>
     /// Registers this command under a new hash id and puts that id into this tick's input.
     /// </summary>
     public void InitializeCommand()
     {
-        hashId = PlayerCommandFactory.RegisterPlayerCommand(this);
-        TrueSyncInput.SetInt(0, hashId);
+        TrueSyncInput.SetInt(0, PlayerCommandFactory.RegisterPlayerCommand(this));
     }
 
     /// <summary>
@@ -48,7 +37,7 @@ public abstract class PlayerCommand
     {
         bool executed = Execute();
         bool playerAction = !(this is RegisterPlayerNameCommand || this is RegisterPlayerLeaderboardDataCommand);
-        if (executed && playerAction && TutorialController.Instance != null)
+        if (executed && playerAction)
         {
             TutorialController.Instance.OnPlayerAction(this);
         }
@@ -65,8 +54,7 @@ public abstract class PlayerCommand
 
     protected bool IsLocalPlayer()
     {
-        return InputController.instance != null && InputController.instance.localPlayerController != null
-            && InputController.instance.localPlayerController.PlayerID == playerID;
+        return InputController.instance.localPlayerController.PlayerID == playerID;
     }
 
     /// <returns>The card of the given type in the player's hand, null if there is none.</returns>

@@ -26,7 +26,7 @@ public static class PlayerCommandFactory
     /// <returns>The hash id of the command.</returns>
     public static int RegisterPlayerCommand(PlayerCommand command)
     {
-        lastHashId = lastHashId == int.MaxValue ? 1 : lastHashId + 1;
+        lastHashId++;
         commands[lastHashId] = command;
         return lastHashId;
     }

@@ -10,11 +10,6 @@ public class RegisterPlayerLeaderboardDataCommand : PlayerCommand
         this.entry = entry;
     }
 
-    public LeaderboardEntryData Entry
-    {
-        get { return entry; }
-    }
-
     protected override bool Execute()
     {
         GetPlayer().LeaderboardEntry = entry;

@@ -10,24 +10,16 @@ public class RegisterPlayerNameCommand : PlayerCommand
         this.name = name;
     }
 
-    public string Name
-    {
-        get { return name; }
-    }
-
     protected override bool Execute()
     {
         GetPlayer().Name = name;
-        if (IngameTopBarPanel.instance != null)
+        if (IsLocalPlayer())
         {
-            if (IsLocalPlayer())
-            {
-                IngameTopBarPanel.instance.player1Name.text = name;
-            }
-            else
-            {
-                IngameTopBarPanel.instance.player2Name.text = name;
-            }
+            IngameTopBarPanel.instance.player1Name.text = name;
+        }
+        else
+        {
+            IngameTopBarPanel.instance.player2Name.text = name;
         }
         return true;
     }

@@ -17,11 +17,6 @@ public class RemoveConnectionCommand : PlayerCommand
         get { return connectionID; }
     }
 
-    public int SegmentIndex
-    {
-        get { return segmentIndex; }
-    }
-
     protected override bool Execute()
     {
         Connection connection = GameStateManager.GetMap().GetConnectionByID(connectionID);
