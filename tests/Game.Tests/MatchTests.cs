@@ -78,6 +78,7 @@ public class MatchTests : World
         Draw(12);
         Do("drag HandCard(Clone)#1 " + home.name);
         Assert.Equal(Mod.Instance.CityStackMaxSize + 5, home.MaxStackSize);
+        Assert.Contains(home.GetComponentInChildren<CityView>().GetComponentsInChildren<SpriteRenderer>(), r => r.sprite != null && r.sprite.name == "Housing");
 
         Draw(20);
         Do("drag HandCard(Clone)#1 " + home.name);
