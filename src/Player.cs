@@ -119,7 +119,11 @@ public class Player {
         if(!AiPlayer && TutorialController.Instance.TutorialEnabled)
             max = TutorialController.Instance.UnlockedCards;
         while (Hand.Count < max) {
-			Hand.Add(DrawCard());
+			Card newCard = DrawCard();
+			if (newCard == null) {
+				break;
+			}
+			Hand.Add(newCard);
 			changed = true;
 		}
         return changed;

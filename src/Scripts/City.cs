@@ -178,7 +178,7 @@ public class City :  TrueSyncBehaviour {
                 var cons = GameStateManager.instance.gameState.Map.GetConnectionsForCity(LocationID);
                 foreach (var connection in cons)
                 {
-                    for (int i = 0; i <= connection.Segments.Length / 2; ++i)
+                    for (int i = 0; i < (connection.Segments.Length + 1) / 2; ++i)
                     {
                         int index = connection.GetCityA() == this ? i : connection.Segments.Length - i - 1;
                         var segment = connection.Segments[index];
@@ -209,7 +209,7 @@ public class City :  TrueSyncBehaviour {
                 cons = GameStateManager.instance.gameState.Map.GetConnectionsForCity(LocationID);
                 foreach (var connection in cons)
                 {
-                    for (int i = 0; i <= connection.Segments.Length / 2; ++i)
+                    for (int i = 0; i < (connection.Segments.Length + 1) / 2; ++i)
                     {
                         int index = connection.GetCityA() == this ? i : connection.Segments.Length - i - 1;
                         var segment = connection.Segments[index];
@@ -362,7 +362,7 @@ public class City :  TrueSyncBehaviour {
 
         if (InputController.instance.localPlayerController.PlayerID == ownerID) {
             GameStateManager.instance.stats.cityCaptures++;
-        } else {
+        } else if (InputController.instance.localPlayerController.PlayerID == this.ownerID) {
             GameStateManager.instance.stats.cityLosts++;
         }
         

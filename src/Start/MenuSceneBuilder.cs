@@ -19,7 +19,8 @@ public static class MenuSceneBuilder
         Build.Obj("DataManager").AddComponent<DataManager>();
         DeckManager deckManager = Build.Obj("DeckManager").AddComponent<DeckManager>();
         Build.Obj("GameSparksManager").AddComponent<GameSparksManager>();
-        Build.Obj("TrackingController").AddComponent<TrackingController>();
+        TrackingController tracking = Build.Obj("TrackingController").AddComponent<TrackingController>();
+        Build.Set(tracking, "serverLogin", System.Environment.GetEnvironmentVariable("TRACKING_LOGIN") ?? string.Empty);
         Build.Obj("DebugController").AddComponent<DebugController>();
         MainMenu menu = Build.Obj("MainMenu").AddComponent<MainMenu>();
 

@@ -131,6 +131,9 @@ namespace UnityEngine
     {
         private static readonly bool print = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
 
+        /// <summary>A development build, as Unity's build setting: UNITY_DEVELOPMENT_BUILD=1.</summary>
+        public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") == "1"; } }
+
         public static void Log(object message)
         {
             if (print)

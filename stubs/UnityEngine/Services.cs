@@ -135,11 +135,11 @@ namespace UnityEngine
     {
         public static readonly List<(string index, string type, JObject document)> Documents = new List<(string, string, JObject)>();
 
-        /// <summary>URLs look like http://host/INDEX/TYPE/; answers like a document store, or null for a bad URL.</summary>
+        /// <summary>URLs look like https://host/INDEX/TYPE/; answers like a document store, or null for a bad URL (plain http among them).</summary>
         public static string Post(string url, string body)
         {
             string[] parts = new Uri(url).AbsolutePath.Trim('/').Split('/');
-            if (parts.Length != 2)
+            if (parts.Length != 2 || new Uri(url).Scheme != Uri.UriSchemeHttps)
             {
                 return null;
             }

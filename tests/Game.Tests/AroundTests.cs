@@ -82,23 +82,32 @@ public class AroundTests : World
     [Fact]
     public void DebugKeysWithSpacePostStatisticsAddCardsAndSendAnAnalyticsEvent()
     {
-        PlayerRecord bob = LoggedIn(2, 2, 2);
+        Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "1");
+        try
+        {
+            PlayerRecord bob = LoggedIn(2, 2, 2);
 
-        Do("keys Space A", "keys Space N", "keys Space M", "wait 0.5");
+            Do("keys Space A", "keys Space N", "keys Space M", "wait 0.5");
 
-        JObject match = Only("e2data-balancing", "match");
-        Assert.Equal(bob.UserId, (string)match["playerID"]);
-        Assert.Equal(1, (int)match["used_1"]);
-        Assert.Equal(100, bob.Cards.Count(c => c == 1));
-        Assert.Equal(100, Assert.Single(UnityEngine.Analytics.Analytics.Events, e => e.name == "gameOver").data["coins"]);
+            JObject match = Only("e2data-balancing", "match");
+            Assert.Equal(bob.UserId, (string)match["playerID"]);
+            Assert.Equal(1, (int)match["used_1"]);
+            Assert.Equal(100, bob.Cards.Count(c => c == 1));
+            Assert.Equal(100, Assert.Single(UnityEngine.Analytics.Analytics.Events, e => e.name == "gameOver").data["coins"]);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null);
+        }
     }
 
     [Fact]
-    public void DebugKeysWithoutSpaceDoNothing()
+    public void DebugKeysDoNothingWithoutSpaceOrOutsideADevelopmentBuild()
     {
         PlayerRecord bob = LoggedIn(2, 2, 2);
 
         Do("keys A", "keys N", "keys M", "wait 0.5");
+        Do("keys Space A", "keys Space N", "keys Space M", "wait 0.5");
 
         Assert.Empty(TrackingServer.Find("e2data-balancing", "match"));
         Assert.DoesNotContain(1, bob.Cards);

@@ -45,10 +45,12 @@ public class CraftingTests : World
         Assert.Matches("^0[0-3]s$", TextOf("CraftingTimeLeft"));
         Assert.False(Find("StartCraftingButton").GetComponent<Button>().interactable);
 
+        string cancelled = DataManager.Instance.ScheduledEvents[0].id;
         Do("press CancelCraftingButton", "wait 1");
         Assert.Equal(3, bob.Cards.Count(c => c == 30));
         Assert.Empty(bob.ScheduledEvents);
         Assert.Null(Find("CraftingName"));
+        Assert.Null(Record.Exception(() => GameSparksManager.Instance.CancelScheduledEvent(cancelled)));
 
         Do("press StartCraftingButton", "wait 1");
         Thread.Sleep(3100);
@@ -58,6 +60,22 @@ public class CraftingTests : World
         Assert.Empty(bob.ScheduledEvents);
         Assert.Equal("Nuke Level 1", TextOf("CraftedCardName"));
         Assert.Null(Find("CraftingName"));
+    }
+
+    [Fact]
+    public void ACraftStartedWhileAnotherIsStartingStillTakesItsIngredients()
+    {
+        PlayerRecord bob = ExistingPlayer("bob");
+        bob.Cards.AddRange(Enumerable.Repeat(30, 6));
+        Login("bob");
+        CraftingRecipe nuke = Mod.Instance.GetCraftingRecipeByID(1);
+
+        GameSparksManager.Instance.StartCrafting(nuke, () => { });
+        GameSparksManager.Instance.StartCrafting(nuke, () => { });
+        Do("wait 1");
+
+        Assert.DoesNotContain(30, bob.Cards);
+        Assert.Equal(2, bob.ScheduledEvents.Count);
     }
 
     [Fact]

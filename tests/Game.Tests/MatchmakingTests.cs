@@ -115,6 +115,28 @@ public class MatchmakingTests : World, IDisposable
     }
 
     [Fact]
+    public void AMatchWithFewCardsDealsOnlyThoseAndAWinGivesTheFirstGifts()
+    {
+        GameSparks.Api.PlayerRecord eve = ExistingPlayer("eve");
+        eve.Cards.AddRange(new[] { 1, 1, 2 });
+        eve.Deck.AddRange(new[] { 1, 1, 2 });
+        Login("eve");
+
+        Do("press VsAIButton", "wait 1");
+        Assert.Equal(3, InputController.instance.localPlayerController.player.Hand.Count(c => c != null));
+        Assert.Equal(3, InputController.instance.localPlayerController.player.Hand.Count);
+
+        foreach (City city in GameStateManager.GetMap().GetCities().Where(c => c.OwnerID == 0))
+        {
+            city.OwnerID = 1;
+        }
+        GameStateManager.instance.timeLeft = 0.1f;
+        Do("wait 1");
+        Assert.Equal("Victory", TextOf("ResultText"));
+        Assert.Equal(new[] { 1, 1, 2, 2, 3 }, eve.Cards.OrderBy(c => c));
+    }
+
+    [Fact]
     public void TutorialButtonLoadsTheFirstTutorialMap()
     {
         LoggedIn();

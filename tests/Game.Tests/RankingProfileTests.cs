@@ -71,7 +71,7 @@ public class RankingProfileTests : World
         Assert.Equal((1, 2, 1f, 3), (mod.GetCurrentLevel(3), mod.GetNextLevel(3), mod.GetLevelProgress(3), mod.GetNextLevelRequirement(3)));
         Assert.Equal((2, 3, 0.2f, 8), (mod.GetCurrentLevel(4), mod.GetNextLevel(4), mod.GetLevelProgress(4), mod.GetNextLevelRequirement(4)));
         Assert.Equal((4, 5, 1f, 30), (mod.GetCurrentLevel(30), mod.GetNextLevel(30), mod.GetLevelProgress(30), mod.GetNextLevelRequirement(30)));
-        Assert.Equal((5, 5, 30), (mod.GetCurrentLevel(31), mod.GetNextLevel(31), mod.GetNextLevelRequirement(31)));
+        Assert.Equal((5, 5, 1f, 30), (mod.GetCurrentLevel(31), mod.GetNextLevel(31), mod.GetLevelProgress(31), mod.GetNextLevelRequirement(31)));
     }
 
     [Fact]

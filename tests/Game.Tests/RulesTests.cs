@@ -130,6 +130,18 @@ public class RulesTests : World
         Production infantry = (Production)Mod.Instance.GetCardByID(1);
 
         AiProductionAction produce = new AiProductionAction(aiCity, infantry);
+        FP[] nextToEnemy = new FP[2];
+        foreach (int i in new[] { 0, 1 }) // an enemy next door counts once, however many roads lead to its city
+        {
+            City near = i == 0 ? aiCity.ConnectedCities.First() : aiCity.ConnectedCities.Last();
+            near.OwnerID = 1;
+            Unit enemy = NewUnit(2, 1, near.Stack);
+            produce.UpdateActionValue(ai);
+            nextToEnemy[i] = produce.ActionValue;
+            near.Stack.Units.Remove(enemy);
+            near.OwnerID = 0;
+        }
+        Assert.Equal(nextToEnemy[0], nextToEnemy[1]);
         produce.UpdateActionValue(ai);
         Assert.True(produce.ActionValue > 0);
         aiCity.ApplyProduction(infantry);

@@ -95,6 +95,27 @@ public class TutorialTests : World
     }
 
     [Fact]
+    public void AStepDoneBeforeItsPrerequisitesLetsTheNextStepPlayOnce()
+    {
+        PlayerRecord cid = ExistingPlayer("cid", tutorialDone: false);
+        cid.TutorialNextStep = 2;
+        Login("cid");
+        TutorialPrerequisite late = new TutorialPrerequisite { type = TutorialPrerequisite.Type.OWNS_CITY, playerID = 1, cityID = 3 };
+        GameStateManager.instance.gameState.MapConfig.TutorialConfig.TutorialSteps[0].prerequisites = new System.Collections.Generic.List<TutorialPrerequisite> { late };
+        TutorialController.Instance.OnTutorialEnded();
+        Do("wait 0.5", "drag T2A T2B", "wait 0.5");
+
+        Vector3 a = Camera.main.WorldToScreenPoint(CityNamed("T2A").transform.position);
+        Vector3 b = Camera.main.WorldToScreenPoint(CityNamed("T2B").transform.position);
+        int x = (int)((a.x + b.x) / 2);
+        Do("drag " + x + ",480 " + x + ",600", "wait 0.5");
+        Assert.Single(InputController.instance.localPlayerController.player.Hand, c => c.CardTypeID == 20);
+        Continue();
+        Do("wait 3");
+        Assert.Equal("Here is a new card: a highway widens the roads of a city.", TextOf("SpeechBubble"));
+    }
+
+    [Fact]
     public void ALostMapStartsAgain()
     {
         Register("dan");

@@ -18,7 +18,7 @@ public class CameraShaker : MonoBehaviour
         {
             float a = shakeAmount / 100.0f;
 
-            gameObject.transform.position = new Vector3(originalPos.x + a, originalPos.y, originalPos.z + a * Random.Range(-1, 1));
+            gameObject.transform.position = new Vector3(originalPos.x + a, originalPos.y, originalPos.z + a * Random.Range(-1, 2));
 
             if (timer <= 0.0f)
             {
@@ -31,6 +31,10 @@ public class CameraShaker : MonoBehaviour
                     shakeAmount *= -1;
                 }
                 timer = interval;
+                if (shakeAmount == 0)
+                {
+                    gameObject.transform.position = originalPos;
+                }
             }
             else
             {

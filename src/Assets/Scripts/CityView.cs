@@ -209,7 +209,7 @@ public class CityView : MonoBehaviour
 
                 if (renderer != null)
                 {
-                    Destroy(renderer);
+                    Destroy(renderer.gameObject);
                 }
             }
             else

@@ -310,7 +310,7 @@ public class MainMenu : Photon.PunBehaviour
         }
 
         //DEBUG
-        if (Input.GetKeyDown(KeyCode.A) && Input.GetKey(KeyCode.Space))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.A) && Input.GetKey(KeyCode.Space))
         {
             Melmera.Tracking.MatchStatistics match = new Melmera.Tracking.MatchStatistics();
 
@@ -329,12 +329,12 @@ public class MainMenu : Photon.PunBehaviour
             Melmera.Tracking.TrackingController.Instance.SubmitMatchStatistics(DataManager.Instance.GetGameSparksID(), "match_statistics", match);
         }
 
-        if (Input.GetKeyDown(KeyCode.N) && Input.GetKey(KeyCode.Space))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.N) && Input.GetKey(KeyCode.Space))
         {
             GameSparksManager.Instance.AddCardToInventory(1, 100);
         }
 
-        if (Input.GetKeyDown(KeyCode.M) && Input.GetKey(KeyCode.Space))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.M) && Input.GetKey(KeyCode.Space))
         {
             int potions = 5;
             int coins = 100;
@@ -347,7 +347,7 @@ public class MainMenu : Photon.PunBehaviour
         });
         }
 
-        if (Input.GetKeyDown(KeyCode.S) && Input.GetKey(KeyCode.Space))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.S) && Input.GetKey(KeyCode.Space))
         {
             OnQuitButtonClicked();
         }

@@ -398,7 +398,7 @@ public class GameSparksManager : MonoBehaviour {
 
     public void CancelScheduledEvent(string eventUID)
     {
-        if (DataManager.Instance.GetEventByID(eventUID) != null && DataManager.Instance.GetEventByID(eventUID).waitingForServer)
+        if (DataManager.Instance.GetEventByID(eventUID) == null || DataManager.Instance.GetEventByID(eventUID).waitingForServer)
         {
             return;
         }
@@ -418,6 +418,10 @@ public class GameSparksManager : MonoBehaviour {
                 string eventCancelled = response.ScriptData.GetString("event-cancelled");
 				
                 DataManager.Instance.CancelScheduledEventLocally(eventCancelled);
+            }
+            else
+            {
+                DataManager.Instance.GetEventByID(eventUID).waitingForServer = false;
             }
 		});
 	}
@@ -477,11 +481,11 @@ public class GameSparksManager : MonoBehaviour {
         if (!waitingForCraftInitialization)
         {
             waitingForCraftInitialization = true;
-            List<CraftingIngredient> ingredients = recipe.ingredients;
-            foreach(CraftingIngredient ingredient in ingredients)
-            {
-                RemoveCardFromInventory(ingredient.cardTypeID, ingredient.amount);
-            }
+        }
+        List<CraftingIngredient> ingredients = recipe.ingredients;
+        foreach(CraftingIngredient ingredient in ingredients)
+        {
+            RemoveCardFromInventory(ingredient.cardTypeID, ingredient.amount);
         }
         CraftingEvent newCraftingEvent = new CraftingEvent(recipe.recipeID);
         newCraftingEvent.Schedule();

@@ -172,6 +172,7 @@ public class GameMap {
         connections = new List<Connection>();
         connectionCache = null;
         cityCache = null;
+        initialized = false;
         if (mapDestroyedListeners != null)
         {
             foreach (OnMapDestroyed callback in mapDestroyedListeners)

@@ -27,6 +27,9 @@ namespace Melmera.Tracking
         [SerializeField, Tooltip("Adapter to be used for data storing")]
         private SupportedTrackingAdapters adapter; // adapter type chosen in the inspector
 
+        [SerializeField, Tooltip("Login of the tracking server (user:password), given with the build, never in the code")]
+        private string serverLogin = string.Empty;
+
         private void Awake()
         {
             //make sure only one exists!
@@ -212,13 +215,13 @@ namespace Melmera.Tracking
             string formData = string.Empty;
             foreach (var entry in trackedData)
             {
-                if (typeof(int) == entry.Value.GetType() || typeof(float) == entry.Value.GetType())
+                if (entry.Value is int || entry.Value is float || entry.Value is long)
                 {
                     formData += "\"" + entry.Key + "\":" + ((IFormattable)entry.Value).ToString(null, CultureInfo.InvariantCulture) + ",";
                 }
                 else
                 {
-                    formData += "\"" + entry.Key + "\":\"" + entry.Value.ToString() + "\",";
+                    formData += "\"" + entry.Key + "\":\"" + Convert.ToString(entry.Value).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                 }
             }
             formData += "\"timestamp\":" + Melmera.Utils.Utils.GetUnixTimeStampFromDate(System.DateTime.UtcNow);
@@ -227,13 +230,13 @@ namespace Melmera.Tracking
 
             Dictionary<string, string> postHeader = new Dictionary<string, string>();
             postHeader.Add("Content-Type", "application/json");
-            postHeader.Add("Authorization", "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("user:changeme")));
+            postHeader.Add("Authorization", "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(serverLogin)));
 
             formData = "{" + formData + "}";
 
             Debug.Log(formData);
 
-            WWW postRequest = new WWW("http://tracking.example/e2data-" + index + "/" + type + "/", encoding.GetBytes(formData), postHeader);
+            WWW postRequest = new WWW("https://tracking.example/e2data-" + index + "/" + type + "/", encoding.GetBytes(formData), postHeader);
             yield return (postRequest);
 
             if (postRequest.error != null)

@@ -92,6 +92,9 @@ public class AiProductionAction : AiAction {
 		while (processQueue.Count > 0) {
 			City processedCity = processQueue.Dequeue ();
 			int weight = weightQueue.Dequeue ();
+			if (cityIDsProcessed.Contains (processedCity.LocationID)) {
+				continue;
+			}
 			cityIDsProcessed.Add (processedCity.LocationID);
 			totalCounter += GetCityCounterValue (playerController, processedCity, processedConnections) * (1f / Mathf.Pow (2, (weight - 1)));
 			foreach (City nextCity in processedCity.ConnectedCities) {

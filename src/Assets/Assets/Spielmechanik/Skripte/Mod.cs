@@ -118,7 +118,7 @@ public class Mod : TrueSyncBehaviour {
 		List<int> result = new List<int>();
 		if(DebugController.Instance.IsSinglePlayerDebugMode()) return result;
 		int numOfUnpackedGifts  = firstNGiftCards.Count - (DataManager.Instance.PlayerInventoryData.Data.cards.Length - initialCardInventory.Count);
-		int firstIndex = firstNGiftCards.Count - numOfUnpackedGifts;
+		int firstIndex = Mathf.Max(0, firstNGiftCards.Count - numOfUnpackedGifts);
 		for(int i = firstIndex; i < firstNGiftCards.Count; i++)
 		{
 			result.Add(firstNGiftCards[i]);
@@ -201,7 +201,7 @@ public class Mod : TrueSyncBehaviour {
 	{
 		int currentLevel = GetCurrentLevel(victoryPoints);
 		int nextLevel = GetNextLevel(victoryPoints);
-
+		if(nextLevel == currentLevel) return 1;
 
 		float currentLevelMin = currentLevel == 1 ? 0 : levelRequirements[currentLevel-2];
 		float nextLevelMin = nextLevel == 1 ? 0 : levelRequirements[nextLevel-2];

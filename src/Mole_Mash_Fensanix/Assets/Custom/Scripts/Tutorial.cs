@@ -110,6 +110,7 @@ public class TutorialAnimationController : MonoBehaviour
             handPointerFrom = matchingCardView.transform.position;
             handPointerTo = end;
             
+            StopCoroutine("MoveHandPointer");
             StartCoroutine("MoveHandPointer");
 
             Animator tutorialAnimator = tutorialPanel.GetComponent<Animator>();
@@ -147,6 +148,7 @@ public class TutorialAnimationController : MonoBehaviour
             handPointerFrom = matchingCardView.transform.position;
             handPointerTo = end;
 
+            StopCoroutine("MoveHandPointer");
             StartCoroutine("MoveHandPointer");
 
             Animator tutorialAnimator = tutorialPanel.GetComponent<Animator>();
@@ -175,11 +177,11 @@ public class TutorialAnimationController : MonoBehaviour
         float middleY = (from.y + to.y) / 2;
 
         Vector3 directionFrom = from - to;
-        directionFrom = Quaternion.Euler(0, -180, 0) * directionFrom;
+        directionFrom = Quaternion.Euler(0, 0, 90) * directionFrom;
         directionFrom = (directionFrom / directionFrom.magnitude) * 150;
 
         Vector3 directionTo = to - from;
-        directionTo = Quaternion.Euler(0, -180, 0) * directionTo;
+        directionTo = Quaternion.Euler(0, 0, 90) * directionTo;
         directionTo = (directionTo / directionTo.magnitude) * 150;
 
         Vector3 pathStart = new Vector3(directionFrom.x + middleX, directionFrom.y + middleY);
@@ -218,6 +220,7 @@ public class TutorialAnimationController : MonoBehaviour
         handPointerFrom = start;
         handPointerTo = end;
 
+        StopCoroutine("MoveHandPointer");
         StartCoroutine("MoveHandPointer");
     }
 
@@ -409,7 +412,7 @@ public class TutorialController : MonoBehaviour
             var step = tutorialSteps[currentStep];
             if (step.prerequisites.TrueForAll(TestPrerequisite))
             {
-                lastPlayedAnimation = lastPlayedAnimation + 1;
+                lastPlayedAnimation = currentStep;
                 textIndex = 0;
 
                 if (step.unlockedCardID >= 0)

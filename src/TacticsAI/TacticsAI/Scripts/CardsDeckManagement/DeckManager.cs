@@ -200,7 +200,7 @@ public class DeckManager : MonoBehaviour
             for (int i = 0; i < shuffledIndexes.Count; i++)
             {
                 if (fillSize == 0) break;
-                int cardTypeID = int.Parse(pid.cards[i].card.id);
+                int cardTypeID = int.Parse(pid.cards[shuffledIndexes[i]].card.id);
                 int inDeckAmount = this.GetAmountInDeck(cardTypeID, deck);
                 int totalAmount = pid.GetInventoryAmount(cardTypeID);
                 if (inDeckAmount < totalAmount)
