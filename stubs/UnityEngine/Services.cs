@@ -138,8 +138,9 @@ namespace UnityEngine
         /// <summary>URLs look like https://host/INDEX/TYPE/; answers like a document store, or null for a bad URL (plain http among them).</summary>
         public static string Post(string url, string body)
         {
-            string[] parts = new Uri(url).AbsolutePath.Trim('/').Split('/');
-            if (parts.Length != 2 || new Uri(url).Scheme != Uri.UriSchemeHttps)
+            Uri address = new Uri(url);
+            string[] parts = address.AbsolutePath.Trim('/').Split('/');
+            if (parts.Length != 2 || address.Scheme != Uri.UriSchemeHttps)
             {
                 return null;
             }

@@ -123,8 +123,8 @@ public class MatchmakingTests : World, IDisposable
         Login("eve");
 
         Do("press VsAIButton", "wait 1");
-        Assert.Equal(3, InputController.instance.localPlayerController.player.Hand.Count(c => c != null));
         Assert.Equal(3, InputController.instance.localPlayerController.player.Hand.Count);
+        Assert.DoesNotContain(null, InputController.instance.localPlayerController.player.Hand);
 
         foreach (City city in GameStateManager.GetMap().GetCities().Where(c => c.OwnerID == 0))
         {

@@ -19,6 +19,15 @@ public class TutorialTests : World
         return GameStateManager.GetMap().GetCities().First(c => c.name == name);
     }
 
+    /// <summary>A swipe across the road from T2A to T2B, at its middle.</summary>
+    private static void SwipeAcrossTheFirstRoad()
+    {
+        Vector3 a = Camera.main.WorldToScreenPoint(CityNamed("T2A").transform.position);
+        Vector3 b = Camera.main.WorldToScreenPoint(CityNamed("T2B").transform.position);
+        int x = (int)((a.x + b.x) / 2);
+        Do("drag " + x + ",480 " + x + ",600", "wait 0.5");
+    }
+
     [Fact]
     public void FirstMapIsPlayedStepByStepAndLeadsToTheNext()
     {
@@ -70,10 +79,7 @@ public class TutorialTests : World
         Continue();
         Continue();
 
-        Vector3 a = Camera.main.WorldToScreenPoint(CityNamed("T2A").transform.position);
-        Vector3 b = Camera.main.WorldToScreenPoint(CityNamed("T2B").transform.position);
-        int x = (int)((a.x + b.x) / 2);
-        Do("drag " + x + ",480 " + x + ",600", "wait 0.5");
+        SwipeAcrossTheFirstRoad();
         Assert.False(road.IsActive(1));
         Continue();
 
@@ -105,10 +111,7 @@ public class TutorialTests : World
         TutorialController.Instance.OnTutorialEnded();
         Do("wait 0.5", "drag T2A T2B", "wait 0.5");
 
-        Vector3 a = Camera.main.WorldToScreenPoint(CityNamed("T2A").transform.position);
-        Vector3 b = Camera.main.WorldToScreenPoint(CityNamed("T2B").transform.position);
-        int x = (int)((a.x + b.x) / 2);
-        Do("drag " + x + ",480 " + x + ",600", "wait 0.5");
+        SwipeAcrossTheFirstRoad();
         Assert.Single(InputController.instance.localPlayerController.player.Hand, c => c.CardTypeID == 20);
         Continue();
         Do("wait 3");

@@ -478,10 +478,7 @@ public class GameSparksManager : MonoBehaviour {
     {
         DataManager.Instance.PlayerInventoryData.Dirty = true;
         craftingInitializationListeners.Add(func);
-        if (!waitingForCraftInitialization)
-        {
-            waitingForCraftInitialization = true;
-        }
+        waitingForCraftInitialization = true;
         List<CraftingIngredient> ingredients = recipe.ingredients;
         foreach(CraftingIngredient ingredient in ingredients)
         {
