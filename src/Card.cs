@@ -189,27 +189,24 @@ public abstract class Card : IComparable<Card>
 	}
 
 	public CardCategory GetCardCategory(){
-		var card = this;
-		if(card is Production) return CardCategory.PRODUCTION;
-		if(card is CityUpgrade) return CardCategory.UPGRADE;
-		if(card is SpecialAttack) return CardCategory.ATTACK;
+		if(this is Production) return CardCategory.PRODUCTION;
+		if(this is CityUpgrade) return CardCategory.UPGRADE;
+		if(this is SpecialAttack) return CardCategory.ATTACK;
 		return CardCategory.RESOURCE;
 	}
 
 	#region IComparable implementation
 	public int CompareTo (Card other)
 	{
-		Card me = this;
-		Card youHey = other;
-		int result = me.GetCardCategory().CompareTo(youHey.GetCardCategory());
+		int result = GetCardCategory().CompareTo(other.GetCardCategory());
 		if(result != 0) return result;
-		result = youHey.Rarity.CompareTo(me.Rarity);
+		result = other.Rarity.CompareTo(Rarity);
 		if(result != 0) return result;
-		result = me.PopupTitle.CompareTo(youHey.PopupTitle);
+		result = PopupTitle.CompareTo(other.PopupTitle);
 		if(result != 0) return result;
-		result = youHey.CardLevel.CompareTo(me.CardLevel);
+		result = other.CardLevel.CompareTo(CardLevel);
 		if(result != 0) return result;
-		return me.CardTypeID.CompareTo(youHey.CardTypeID);
+		return CardTypeID.CompareTo(other.CardTypeID);
 
 	}
 	#endregion

@@ -258,9 +258,7 @@ public class DataManager : MonoBehaviour
     {
         if (PlayerInventoryData.Data == null || PlayerInventoryData.Data.deck == null || PlayerInventoryData.Data.deck.Length == 0)
         {
-            PlayerInventoryEntryData[] cds = data.deck;
-            Deck d = new Deck(cds);
-            DeckManager.Instance.StorePlayerHandLocally(d);
+            DeckManager.Instance.StorePlayerDeckLocally(new Deck(data.deck));
         }
     }
     #endregion

@@ -122,7 +122,7 @@ public class DeckManager : MonoBehaviour
             newCardIDs.Add(card.CardTypeID);
         }
         deck.deck = newCardIDs.ToArray();
-        this.StorePlayerHand(deck);
+        this.StorePlayerDeck(deck);
     }
 
     public bool IsAutoFillNeeded()
@@ -210,8 +210,7 @@ public class DeckManager : MonoBehaviour
                 }
 
             }
-            Deck deckObj = new Deck(deck);
-            this.StorePlayerHand(deckObj);
+            this.StorePlayerDeck(new Deck(deck));
         }
     }
 
@@ -238,28 +237,28 @@ public class DeckManager : MonoBehaviour
             newCardIDs.Add(card.CardTypeID);
         }
         deck.deck = newCardIDs.ToArray();
-        this.StorePlayerHand(deck);
+        this.StorePlayerDeck(deck);
     }
 
-    public void StorePlayerHand(Deck newDeck)
+    public void StorePlayerDeck(Deck newDeck)
     {
         GameSparksManager.Instance.StorePlayerDeck(newDeck);
-        this.StorePlayerHandLocally(newDeck);
+        this.StorePlayerDeckLocally(newDeck);
     }
 
-    public void StorePlayerHandLocally(Deck newDeck)
+    public void StorePlayerDeckLocally(Deck newDeck)
     {
-        string userID = DataManager.Instance.GetPlayerName();
-        PlayerPrefs.SetString("deck"+ userID, JsonUtility.ToJson(newDeck));
+        string playerName = DataManager.Instance.GetPlayerName();
+        PlayerPrefs.SetString("deck"+ playerName, JsonUtility.ToJson(newDeck));
     }
 
-    public List<Card> LoadPlayerHandLocally()
+    public List<Card> LoadPlayerDeckLocally()
     {
         List<Card> deck = new List<Card>();
-        string userID = DataManager.Instance.GetPlayerName();
-        if (PlayerPrefs.HasKey("deck" + userID))
+        string playerName = DataManager.Instance.GetPlayerName();
+        if (PlayerPrefs.HasKey("deck" + playerName))
         {
-            string deckJsonString = PlayerPrefs.GetString("deck" + userID);
+            string deckJsonString = PlayerPrefs.GetString("deck" + playerName);
             Deck d = JsonUtility.FromJson<Deck>(deckJsonString);
             if (d != null && d.deck != null)
             {

@@ -42,7 +42,7 @@ public class MapView : MonoBehaviour {
         if (map != null && map.Initialized) {
             connections = new List<ConnectionView>();
             foreach (Connection conn in map.GetConnections()) {
-                GameObject objView = Instantiate(connectionPrefab.gameObject) as GameObject;
+                GameObject objView = Instantiate(connectionPrefab.gameObject);
                 ConnectionView connView = objView.GetComponent<ConnectionView>();
                 connView.SetConnection(conn);
                 objView.transform.SetParent(gameObject.transform);
@@ -53,17 +53,17 @@ public class MapView : MonoBehaviour {
             City[] cities = gameObject.transform.GetComponentsInChildren<City>();
             foreach (City city in cities) {
                 Utils.DestroyAllChildren(city.gameObject);
-                GameObject objView = Instantiate(cityPrefab.gameObject) as GameObject;
+                GameObject objView = Instantiate(cityPrefab.gameObject);
                 CityView view = objView.GetComponent<CityView>();
                 view.AssignedCity = city;
                 objView.transform.SetParent(city.gameObject.transform, false);
 
                 objView.transform.position = city.gameObject.transform.position;
-                SphereCollider sphere = objView.GetComponent<SphereCollider>();
-                Destroy(sphere);
+                SphereCollider viewCollider = objView.GetComponent<SphereCollider>();
+                Destroy(viewCollider);
                 city.gameObject.AddComponent<SphereCollider>();
-                SphereCollider viewSphere = city.gameObject.GetComponent<SphereCollider>();
-                viewSphere.radius = .5f;
+                SphereCollider cityCollider = city.gameObject.GetComponent<SphereCollider>();
+                cityCollider.radius = .5f;
 
                 if (city.OwnerID == localPlayerID) {
                     view.HighlightPing();
@@ -107,13 +107,13 @@ public class MapView : MonoBehaviour {
 
         int index = 0;
         foreach (Unit unit in unitStack.Units) {
-            Vector3 tp = CalculateUnitPosition(unit, index);
+            Vector3 targetPosition = CalculateUnitPosition(unit, index);
             UnitView unitView = unit.UnitView;
             if (unitView == null) {
                 unitView = CreateUnitView(unit, unitStack.OwnerID);
                 unitView.transform.position = unit.Stack.Position;
             }
-            Vector3 moveVector = tp - unitView.transform.position;
+            Vector3 moveVector = targetPosition - unitView.transform.position;
             bool isAttacking = unit.IsAttacking;
             bool isMoving = moveVector.magnitude > 0.1f;
             Animator anim = unit.UnitView.gameObject.GetComponent<Animator>();
@@ -123,7 +123,7 @@ public class MapView : MonoBehaviour {
             float direction = CalculateUnitDirection(unit, moveVector);
 
             unitView.gameObject.GetComponent<Animator>().SetFloat("direction", direction / 360f);
-            unitView.transform.position = Vector3.Lerp(unitView.transform.position, tp, 0.1f * Vector3.Distance(unitView.transform.position, tp) * (float) unit.Speed * Utils.TimeScale);
+            unitView.transform.position = Vector3.Lerp(unitView.transform.position, targetPosition, 0.1f * Vector3.Distance(unitView.transform.position, targetPosition) * (float) unit.Speed * Utils.TimeScale);
             index++;
         }
     }
@@ -140,10 +140,10 @@ public class MapView : MonoBehaviour {
 
         if (direction.magnitude > 0) {
             Vector2 moveDirection = new Vector2(direction.x, direction.z);
-            Vector2 notMoving = new Vector2(0, 1);
+            Vector2 forward = new Vector2(0, 1);
 
-            float angle = Vector2.Angle(notMoving, moveDirection);
-            if (Vector3.Cross(notMoving, moveDirection).z > 0)
+            float angle = Vector2.Angle(forward, moveDirection);
+            if (Vector3.Cross(forward, moveDirection).z > 0)
                 angle = 360 - angle;
 
             angle += 195;

@@ -337,7 +337,7 @@ public class Mod : TrueSyncBehaviour {
 	{
 		Deck deck = new Deck ();
 		deck.deck = new int[0];
-		DeckManager.Instance.StorePlayerHand (deck);
+		DeckManager.Instance.StorePlayerDeck (deck);
 	}
 
 	public List<Card> StoredDeck
@@ -348,7 +348,7 @@ public class Mod : TrueSyncBehaviour {
 			{
 				return CreateDebugDeck;
 			}else{
-				return DeckManager.Instance.LoadPlayerHandLocally ();
+				return DeckManager.Instance.LoadPlayerDeckLocally ();
 			}
 
 		}

@@ -285,7 +285,7 @@ public class MainMenu : Photon.PunBehaviour
 
         if (searchingOpponentPanel.activeSelf)
         {
-            cancelfindOpponentButton.interactable = (PhotonNetwork.room == null) ? false : true;
+            cancelfindOpponentButton.interactable = PhotonNetwork.room != null;
         }
 
         AudioListener.pause = muteAudio;

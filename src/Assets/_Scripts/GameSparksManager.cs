@@ -184,13 +184,13 @@ public class GameSparksManager : MonoBehaviour {
             opponentELO = InputController.instance.opponentPlayerController.player.LeaderboardEntry.elo;
         }
 
-        ELORating.MatchResult playerMatchResult = (ELORating.MatchResult)(win == 1 ? 0 : draw == 1 ? 2 : 1);
+        ELORating.MatchResult playerMatchResult = win == 1 ? ELORating.MatchResult.WIN : draw == 1 ? ELORating.MatchResult.DRAW : ELORating.MatchResult.LOST;
         GameStateManager.instance.stats.result = playerMatchResult;
         GameStateManager.instance.stats.playerID = DataManager.Instance.GetGameSparksID();
 
-        int gainedELO = ELORating.GetPlayersNewScore(playerELO, opponentELO, playerMatchResult);
+        int newELO = ELORating.GetPlayersNewScore(playerELO, opponentELO, playerMatchResult);
 
-        instance.SubmitMatchStats(GameStateManager.instance.stats,score,gainedELO);
+        instance.SubmitMatchStats(GameStateManager.instance.stats,score,newELO);
 
         if (!vsAI){
             TrackingController.Instance.SubmitMatchStatistics(DataManager.Instance.GetGameSparksID(), "match_statistics", GameStateManager.instance.stats);
@@ -205,7 +205,7 @@ public class GameSparksManager : MonoBehaviour {
 		logEventRequest.SetEventAttribute ("win",win);
 		logEventRequest.SetEventAttribute ("lost",lost);
 		logEventRequest.SetEventAttribute ("draw",draw);
-		logEventRequest.SetEventAttribute ("elo",gainedELO);
+		logEventRequest.SetEventAttribute ("elo",newELO);
 
 		logEventRequest.Send ((response) => {
 			if(!response.HasErrors)
@@ -220,7 +220,7 @@ public class GameSparksManager : MonoBehaviour {
 		});
 	}
     
-    public void SubmitMatchStats(Melmera.Tracking.MatchStatistics statistics,int victoryPoint,int elo){
+    public void SubmitMatchStats(MatchStatistics statistics,int victoryPoint,int elo){
         DataManager.Instance.LeaderBoardEntryData.Dirty = true;
         LogEventRequest logEventRequest = new LogEventRequest ();
         logEventRequest.SetEventKey ("submit_match_stat");
@@ -304,11 +304,9 @@ public class GameSparksManager : MonoBehaviour {
         while (numberOfGifts > 0) {
             numberOfGifts--;
 
-            int possibilityLength = giftChance.Count;
+            int randomIndex = UnityEngine.Random.Range (0, giftChance.Count);
 
-            int randomID = UnityEngine.Random.Range (0, possibilityLength);
-
-            cardsToGift.Add (giftChance [randomID]);
+            cardsToGift.Add (giftChance [randomIndex]);
         }
         return cardsToGift;
     }
@@ -364,7 +362,7 @@ public class GameSparksManager : MonoBehaviour {
         {
             if (!response.HasErrors)
             {
-                long processTime = (long)(response.ScriptData.GetNumber("processTime") ??  0);
+                long processTime = response.ScriptData.GetNumber("processTime") ??  0;
                 bool isCompleted = response.ScriptData.GetBoolean("isCompleted") ?? false;
                 func(isCompleted, processTime);
             }
@@ -389,7 +387,7 @@ public class GameSparksManager : MonoBehaviour {
         {
             if (!response.HasErrors)
             {
-                long creationTime = (long)(response.ScriptData.GetNumber("creationTime") ?? 0);
+                long creationTime = response.ScriptData.GetNumber("creationTime") ?? 0;
                 string creationID = response.ScriptData.GetString("id");
                 func(creationTime, creationID);
             }
@@ -414,7 +412,6 @@ public class GameSparksManager : MonoBehaviour {
         {
             if (!response.HasErrors)
             {
-                long creationTime = (long)(response.ScriptData.GetNumber("creationTime") ?? 0);
                 string eventCancelled = response.ScriptData.GetString("event-cancelled");
 				
                 DataManager.Instance.CancelScheduledEventLocally(eventCancelled);
@@ -479,8 +476,7 @@ public class GameSparksManager : MonoBehaviour {
         DataManager.Instance.PlayerInventoryData.Dirty = true;
         craftingInitializationListeners.Add(func);
         waitingForCraftInitialization = true;
-        List<CraftingIngredient> ingredients = recipe.ingredients;
-        foreach(CraftingIngredient ingredient in ingredients)
+        foreach(CraftingIngredient ingredient in recipe.ingredients)
         {
             RemoveCardFromInventory(ingredient.cardTypeID, ingredient.amount);
         }

@@ -89,7 +89,7 @@ public class Connection {
             return false;
         }
 
-        UnitStack sourceStack = null;
+        UnitStack targetStack = null;
         if (source == CityA)
         {
             if (cityA.OwnerID != playerID) return false;
@@ -97,7 +97,7 @@ public class Connection {
             if (cityB.OwnerID == playerID) {
                 cityBtoAActive = false;
             }
-            sourceStack = cityB.Stack;
+            targetStack = cityB.Stack;
         } else if (source == CityB)
         {
             if (cityB.OwnerID != playerID) return false;
@@ -105,7 +105,7 @@ public class Connection {
             if (cityA.OwnerID == playerID) {
                 cityAtoBActive = false;
             }
-            sourceStack = cityA.Stack;
+            targetStack = cityA.Stack;
         } else
         {
             return false;
@@ -116,7 +116,7 @@ public class Connection {
             {
                 foreach (Unit unit in segment.Units)
                 {
-                    unit.AssignTarget(sourceStack);
+                    unit.AssignTarget(targetStack);
                 }
             }
         }

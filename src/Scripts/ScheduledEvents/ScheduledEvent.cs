@@ -82,8 +82,8 @@ public class ScheduledEvent : IScheduledEvent
     {
         get
         {
-            long diffInSeconds = (Utils.ServerTime - creationTime);
-            return duration - diffInSeconds / 1000;
+            long diffInMilliseconds = (Utils.ServerTime - creationTime);
+            return duration - diffInMilliseconds / 1000;
         }
     }
 
