@@ -15,8 +15,8 @@ public class ActionsController : TrueSyncBehaviour
     bool waitingForExecution = false;
     public void Start()
     {
-        int playerID = GameStateManager.instance.currentID;
-        GameStateManager.instance.currentID++;      
+        int playerID = GameStateManager.instance.nextPlayerID;
+        GameStateManager.instance.nextPlayerID++;      
         player = GameStateManager.instance.gameState.GetPlayerByID(playerID);
         player.ActionPoints = Mod.Instance.MaximumActionPoint/2;
         player.AiPlayer = false;

@@ -142,7 +142,7 @@ public class Mod : TrueSyncBehaviour {
 		}
 	}
 
-	public List<UnitClass> UnitClass
+	public List<UnitClass> UnitClasses
 	{
 		get
 		{
@@ -206,8 +206,8 @@ public class Mod : TrueSyncBehaviour {
 		float currentLevelMin = currentLevel == 1 ? 0 : levelRequirements[currentLevel-2];
 		float nextLevelMin = nextLevel == 1 ? 0 : levelRequirements[nextLevel-2];
 		float difference = nextLevelMin - currentLevelMin;
-		float missingToNext = victoryPoints - currentLevelMin;
-		return missingToNext / difference;
+		float progressInLevel = victoryPoints - currentLevelMin;
+		return progressInLevel / difference;
 	}
 
 	public int GetNextLevelRequirement(int victoryPoints)
@@ -295,7 +295,7 @@ public class Mod : TrueSyncBehaviour {
 		}
 	}
 
-	public List<Card> GetAllCards
+	public List<Card> AllCards
 	{
 		get{
 			return GetAllCardsFiltered();
@@ -346,7 +346,7 @@ public class Mod : TrueSyncBehaviour {
 		{
 			if(DebugController.Instance.IsSinglePlayerDebugMode())
 			{
-				return CreateDebugDeck;
+				return DebugDeck;
 			}else{
 				return DeckManager.Instance.LoadPlayerDeckLocally ();
 			}
@@ -354,11 +354,11 @@ public class Mod : TrueSyncBehaviour {
 		}
 	}
 
-	public List<Card> CreateDebugDeck
+	public List<Card> DebugDeck
 	{
 		get
 		{
-			return GetAllCards;
+			return AllCards;
 		}
 	}
 

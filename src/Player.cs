@@ -101,9 +101,9 @@ public class Player {
         Card newCard = null;
         if (curDeck.Count > 0)
         {
-            int randomPosi = TutorialController.Instance.TutorialEnabled ? 0 : Random.Range(0, curDeck.Count);
-            newCard = curDeck[randomPosi];
-            curDeck.RemoveAt(randomPosi);
+            int randomIndex = TutorialController.Instance.TutorialEnabled ? 0 : Random.Range(0, curDeck.Count);
+            newCard = curDeck[randomIndex];
+            curDeck.RemoveAt(randomIndex);
         }
         return newCard;
     }

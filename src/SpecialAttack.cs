@@ -30,12 +30,12 @@ public class SpecialAttack : Card{
 	public override bool ApplyToCity (City city)
 	{
 		if(particleSystem != null){
-			string pKey = "ps_special_attack_" + (int)attackType;
-			bool fromPool = GameStateManager.instance.CreatePooledParticleSystem(pKey, city.transform.position, Quaternion.identity);
+			string poolKey = "ps_special_attack_" + (int)attackType;
+			bool fromPool = GameStateManager.instance.CreatePooledParticleSystem(poolKey, city.transform.position, Quaternion.identity);
 			if(!fromPool){
 				GameObject psObject = (GameObject) UnityEngine.Object.Instantiate(particleSystem,city.transform.position, Quaternion.identity);
-				psObject.GetComponent<ParticleSystemAutoDestroy>().poolKey = pKey;
-				GameStateManager.instance.initNewObject ++;
+				psObject.GetComponent<ParticleSystemAutoDestroy>().poolKey = poolKey;
+				GameStateManager.instance.newPooledObjectCount ++;
 			}
 		}
 		//city could be a front line segment

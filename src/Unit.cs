@@ -60,13 +60,13 @@ public class Unit {
             MovementProgress += CalculateMovement(deltaTime);
             
             int connDir = Stack.Connection.GetDirection(Target.City);
-            if (TSMath.Abs(MovementProgress) >= TSMath.Abs((FP) connDir) && ((FP)connDir)*MovementProgress > FP.Zero) {
+            if (TSMath.Abs(MovementProgress) >= TSMath.Abs(connDir) && connDir*MovementProgress > FP.Zero) {
                 if (movementTarget.AddUnit(this)) {
                     MovementProgress -= 2*connDir;
                     UpdateTargets();
                     return true;
                 } else {
-                    MovementProgress = (FP) connDir;
+                    MovementProgress = connDir;
                     //no need to update targets (also can't), as the unit is waiting behind
                 }
             }
@@ -173,11 +173,11 @@ public class Unit {
 
     private FP LevelModifier {
         get {
-            FP curHpModi = FP.One;
+            FP modifier = FP.One;
             for (int i = 1; i < level; i++) {
-                curHpModi *= (FP) 1.1f;
+                modifier *= 1.1f;
             }
-            return curHpModi;
+            return modifier;
         }
     }
 

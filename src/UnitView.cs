@@ -60,19 +60,19 @@ public class UnitView : MonoBehaviour {
             {
                 if (InputController.instance.localPlayerController != null && InputController.instance.localPlayerController.PlayerID == ownerID)
                 {
-                    go = GameObject.Instantiate(unit.UnitClass.UnitPrefabBlue.gameObject) as GameObject;
+                    go = GameObject.Instantiate(unit.UnitClass.UnitPrefabBlue.gameObject);
                 }
                 else
                 {
-                    go = GameObject.Instantiate(unit.UnitClass.UnitPrefabRed.gameObject) as GameObject;
+                    go = GameObject.Instantiate(unit.UnitClass.UnitPrefabRed.gameObject);
                 }
             }
             else
             {
-                go = GameObject.Instantiate(unit.UnitClass.UnitPrefab.gameObject) as GameObject;
+                go = GameObject.Instantiate(unit.UnitClass.UnitPrefab.gameObject);
             }
 
-            GameStateManager.instance.initNewObject++;
+            GameStateManager.instance.newPooledObjectCount++;
         }
         
         UnitView view = go.GetComponent<UnitView>();

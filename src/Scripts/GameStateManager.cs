@@ -47,7 +47,7 @@ public class GameStateManager : TrueSyncBehaviour
     /// <summary>
     /// The next player ID handed to an ActionsController.
     /// </summary>
-    public int currentID = 1;
+    public int nextPlayerID = 1;
 
     public MatchStatistics stats;
     public int winnerID = -1;
@@ -57,7 +57,7 @@ public class GameStateManager : TrueSyncBehaviour
     /// <summary>
     /// How many pooled objects had to be created.
     /// </summary>
-    public int initNewObject = 0;
+    public int newPooledObjectCount = 0;
 
     private MapView mapInstance;
     private Dictionary<MapConfig, MapView> mapPrefabs = new Dictionary<MapConfig, MapView>();
@@ -279,7 +279,7 @@ public class GameStateManager : TrueSyncBehaviour
                     {
                         GameObject effect = (GameObject)Instantiate(view.deadEffect, view.transform.position, Quaternion.identity);
                         effect.GetComponent<ParticleSystemAutoDestroy>().poolKey = key;
-                        initNewObject++;
+                        newPooledObjectCount++;
                     }
                 }
                 PushToPool(UnitPoolKey(unit.UnitClass.ClassID, unit.OwnerID), view.gameObject);

@@ -37,7 +37,7 @@ public class DeckTests : World
                      rows.Select(r => r.name));
         foreach (var (name, amount) in rows)
         {
-            int id = Mod.Instance.GetAllCards.First(c => c.Name == name).CardTypeID;
+            int id = Mod.Instance.AllCards.First(c => c.Name == name).CardTypeID;
             Assert.Equal((bob.Cards.Count(c => c == id) - bob.Deck.Count(c => c == id)).ToString(), amount);
         }
         Assert.Equal("15 / 20", TextOf("DeckSize"));
@@ -89,7 +89,7 @@ public class DeckTests : World
     [Fact]
     public void CardsSortByCategoryThenRarerFirstThenTitleThenHigherLevelThenId()
     {
-        List<Card> cards = Mod.Instance.GetAllCards;
+        List<Card> cards = Mod.Instance.AllCards;
         cards.Add(JsonUtility.FromJson<Production>("{\"cardTypeID\":41,\"popupTitle\":\"Infantry\",\"cardLevel\":1}"));
         cards.Add(JsonUtility.FromJson<Production>("{\"cardTypeID\":40,\"popupTitle\":\"Infantry\",\"cardLevel\":2}"));
         cards.Reverse();

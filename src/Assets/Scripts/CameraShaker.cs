@@ -16,9 +16,9 @@ public class CameraShaker : MonoBehaviour
     {
         if (shakeAmount != 0)
         {
-            float a = shakeAmount / 100.0f;
+            float offset = shakeAmount / 100.0f;
 
-            gameObject.transform.position = new Vector3(originalPos.x + a, originalPos.y, originalPos.z + a * Random.Range(-1, 2));
+            gameObject.transform.position = new Vector3(originalPos.x + offset, originalPos.y, originalPos.z + offset * Random.Range(-1, 2));
 
             if (timer <= 0.0f)
             {

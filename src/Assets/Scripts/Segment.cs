@@ -63,11 +63,11 @@ public class Segment : UnitStack
         }
 
 
-        int stackID1 = segmentID + direction;
-        int stackID2 = segmentID - direction;
+        int nextStackID = segmentID + direction;
+        int oppositeStackID = segmentID - direction;
 
-        UnitStack nextStack = Connection.GetUnitStack(stackID1);
-        UnitStack oppositeStack = Connection.GetUnitStack(stackID2);
+        UnitStack nextStack = Connection.GetUnitStack(nextStackID);
+        UnitStack oppositeStack = Connection.GetUnitStack(oppositeStackID);
 
         if (IsEnemiesWith(nextStack))
         {

@@ -285,7 +285,7 @@ public class GameSparksManager : MonoBehaviour {
     {
         List<int> cardsToGift = new List<int>();
 
-        List<Card> cardsWhichCanBeGiftedToUser = Mod.Instance.GetAllCards;
+        List<Card> cardsWhichCanBeGiftedToUser = Mod.Instance.AllCards;
 
         List<int> giftChance = new List<int> ();
         

@@ -266,9 +266,9 @@ public class Connection {
         startPoint = map.GetCityByID(cityA).Location;
         endPoint = map.GetCityByID(cityB).Location;
 
-        TSVector unit = (endPoint - startPoint).normalized;
-        startPoint = startPoint + unit * Mod.Instance.CityRadius;
-        endPoint = endPoint - unit * Mod.Instance.CityRadius;
+        TSVector direction = (endPoint - startPoint).normalized;
+        startPoint = startPoint + direction * Mod.Instance.CityRadius;
+        endPoint = endPoint - direction * Mod.Instance.CityRadius;
 
         connectionLength = TSVector.Distance(startPoint, endPoint);
         FP segmentLength = (FP)0.02;
@@ -279,10 +279,10 @@ public class Connection {
 
         int nSegments = (int)System.Math.Ceiling((double)(connectionLength / segmentLength));
         segments = new Segment[nSegments];
-        float l = (connectionLength.AsFloat() / nSegments);
+        float spacing = (connectionLength.AsFloat() / nSegments);
         for (int i = 0; i < segments.Length; ++i)
         {
-            TSVector pos = startPoint + unit * (FP)((i + 0.5f) * l);
+            TSVector pos = startPoint + direction * ((i + 0.5f) * spacing);
             segments[i] = new Segment(this, i, pos.ToVector());
         }
 

@@ -45,7 +45,7 @@ public class ProfilePanel : MonoBehaviour
         children.ForEach(child => GameObject.Destroy(child));
 
         //create unit death and kill entries
-        foreach (var unitClass in Mod.Instance.UnitClass)
+        foreach (var unitClass in Mod.Instance.UnitClasses)
         {
             int playerKills = 0;
             int playerDeaths = 0;
@@ -89,8 +89,8 @@ public class ProfilePanel : MonoBehaviour
         lost.GetComponent<RectTransform>().SetParent(statsEntryContainer, false);
 
         //adjust size of entry container
-        int rowCount = Mathf.CeilToInt((float)Mod.Instance.UnitClass.Count) + 2; //+2 for cities captured and lost
-        float size = (float)rowCount * 120 + 10;
+        int rowCount = Mathf.CeilToInt(Mod.Instance.UnitClasses.Count) + 2; //+2 for cities captured and lost
+        float size = rowCount * 120 + 10;
         statsEntryContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size);
 
         //set level and vp

@@ -213,7 +213,7 @@ public class AiActionsController : ActionsController
                 this.player.Deck.Add(Mod.Instance.GetCardByID(cardID));
             }
         } else {
-            this.player.Deck = Mod.Instance.CreateDebugDeck;
+            this.player.Deck = Mod.Instance.DebugDeck;
         }
 
         // Setup Difficulty of ai player
