@@ -6,10 +6,6 @@ using TrueSync;
 [Serializable]
 public class CityUpgrade : Card{
 
-	public CityUpgrade ()
-	{
-	}
-
 	[SerializeField]
 	private FP maxHitPoints;
 

@@ -4,7 +4,4 @@ using System;
 public class CraftingIngredient{
 	public int cardTypeID;
 	public int amount;
-	public CraftingIngredient(){
-
-	}
 }

@@ -7,9 +7,6 @@ public class CraftingRecipe{
 	public int seconds;
 	public List<CraftingIngredient> ingredients;
 	public int craftedCardTypeID;
-	public CraftingRecipe(){
-
-	}
 
 	public Card GetCard(){
 		return Mod.Instance.GetCardByID (craftedCardTypeID);

@@ -19,11 +19,6 @@ public class TutorialAnimationController : MonoBehaviour
 
     public static TutorialAnimationController instance = null;
 
-    public TutorialAnimationController()
-    {
-
-    }
-
     Vector3 handPointerFrom;
     Vector3 handPointerTo;
 
@@ -559,7 +554,7 @@ public class TutorialController : MonoBehaviour
             case TutorialPrerequisite.Type.REACHED_CITY_CAPACITY:
                 return (city.IsFull());
             case TutorialPrerequisite.Type.HAS_NO_UNITS:
-                return !map.Units.Exists(new System.Predicate<Unit>(u => u.OwnerID == preq.playerID));
+                return !map.Units.Exists(u => u.OwnerID == preq.playerID);
             case TutorialPrerequisite.Type.TIME_LEFT:
                 return (GameStateManager.instance.timeLeft <= preq.timeLeft);
             default:
@@ -575,7 +570,7 @@ public class TutorialController : MonoBehaviour
             return;
         }
 
-        if (playerCommand.PlayerID != 1)
+        if (playerCommand.PlayerID != Player.singlePlayerID)
         {
             return;
         }

@@ -34,7 +34,7 @@ public class CraftingPanel : MainMenu.MainViewPanel
 
         if (inventoryUpdated)
         {
-            MainMenu.instance.deckManagementPanel.GetComponent<DeckManagementPanel>().Init();
+            MainMenu.instance.deckManagementPanel.Init();
         }
 
         var currentWidthRatio = (float)Screen.width / (Screen.width + Screen.height);

@@ -79,8 +79,7 @@ public class CardViewManagement : MonoBehaviour
 
     public void OnUseButtonClicked()
     {
-        DeckManagementPanel panel = MainMenu.instance.deckManagementPanel;
-        panel.GetComponent<DeckManagementPanel>().OnCardButtonClicked(assignedCard);
+        MainMenu.instance.deckManagementPanel.OnCardButtonClicked(assignedCard);
     }
 
     public void OnOpenCardInfoPopup()

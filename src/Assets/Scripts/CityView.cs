@@ -156,7 +156,7 @@ public class CityView : MonoBehaviour
 
         if (highlightMagnitude > 1.05f)
         {
-            highlight.color = Color.Lerp(highlight.color, new Color(highlightColor.r, highlightColor.g, highlightColor.b, highlightColor.a), 0.1f * timeScale);
+            highlight.color = Color.Lerp(highlight.color, highlightColor, 0.1f * timeScale);
             highlight.gameObject.transform.localScale = Vector3.one * highlightMagnitude;
             highlight.gameObject.SetActive(true);
         }

@@ -78,8 +78,7 @@ public class ConnectionView : MonoBehaviour
 
         if (con.Segments != null && con.Segments.Length > 0)
         {
-            int maxCapacity = con.Segments[0].MaxMoveStackSize - 1;
-            int spriteIndex = maxCapacity;
+            int spriteIndex = con.Segments[0].MaxMoveStackSize - 1;
             int width = 1;
 
             if (spriteIndex >= roadSprites.Length)
@@ -91,8 +90,6 @@ public class ConnectionView : MonoBehaviour
             int num = con.Segments.Length;
             for (int i = 0; i < num; ++i)
             {
-                Segment segment = con.Segments[i];
-
                 SpriteRenderer sr = segmentSprites[i];
                 sr.sprite = roadSprites[spriteIndex];
 

@@ -21,10 +21,6 @@ public class IngameTopBarPanel : MonoBehaviour
     /// </summary>
     public Text timer;
 
-    public IngameTopBarPanel()
-    {
-    }
-
     void Awake()
     {
         //Check if the singleinstance is empty

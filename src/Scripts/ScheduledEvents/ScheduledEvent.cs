@@ -14,10 +14,6 @@ public class ScheduledEvent : IScheduledEvent
     public string id;
     public bool waitingForServer = false;
 
-    public ScheduledEvent()
-    {
-    }
-
     public virtual void Schedule()
     {
     }

@@ -83,11 +83,6 @@ public class DeckManagementPanel : MainMenu.MainViewPanel
     /// </summary>
     private bool refreshRequested;
 
-    public DeckManagementPanel()
-    {
-
-    }
-
     void Start()
     {
 
@@ -251,9 +246,9 @@ public class DeckManagementPanel : MainMenu.MainViewPanel
             card.transform.SetParent(allCardsContainer.gameObject.transform, false);
         }
 
-        int rowCount = Mathf.CeilToInt((float)allCards.Count / 4.0f);
+        int rowCount = Mathf.CeilToInt(allCards.Count / 4.0f);
 
-        float size = (float)rowCount * 375.0f + 20;
+        float size = rowCount * 375.0f + 20;
         allCardsContainer.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size);
     }
 
@@ -310,12 +305,12 @@ public class DeckManagementPanel : MainMenu.MainViewPanel
         }
 
         //adjust panel height to fit all cards
-        int rowCount = Mathf.CeilToInt((float)activeCardCount / 3.0f);
+        int rowCount = Mathf.CeilToInt(activeCardCount / 3.0f);
 
         //calculate size of scroll view depending of shown elements, 355 height of one entry
-        int size = (int)rowCount * 355 + 10;
+        int size = rowCount * 355 + 10;
 
-        deckContainer.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (float)size);
+        deckContainer.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size);
 
 
     }

@@ -52,7 +52,6 @@ public class RankingPanel : MainMenu.MainViewPanel {
                     string wins = gsData.JSONData["win"].ToString();
                     string draws = gsData.JSONData["draw"].ToString();
                     string losts = gsData.JSONData["lost"].ToString();
-                    string games = gsData.JSONData["elo"].ToString();
 
                     int allGames = int.Parse(wins) + int.Parse(draws) + int.Parse(losts);
 
