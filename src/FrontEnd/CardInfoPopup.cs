@@ -45,11 +45,11 @@ public class CardInfoPopup : MonoBehaviour
 
         if (card.GetType() == typeof(Production))
         {
-            Production unit = (Production)card;
-            HP.text = FloatToStatString(unit.Hitpoints);
-            Speed.text = FloatToStatString(unit.UnitClass.Speed);
-            ProductionTime.text = FloatToStatString(unit.ProductionCosts);
-            GoodAgainst.text = unit.UnitClass.GoodAgainst;
+            Production production = (Production)card;
+            HP.text = FloatToStatString(production.Hitpoints);
+            Speed.text = FloatToStatString(production.UnitClass.Speed);
+            ProductionTime.text = FloatToStatString(production.ProductionCosts);
+            GoodAgainst.text = production.UnitClass.GoodAgainst;
             unitInfoSection.SetActive(true);
         }
         else
