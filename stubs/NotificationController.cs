@@ -1,4 +1,5 @@
-// Stand-in for the local notifications plug-in: keeps what is scheduled and prints it.
+// Stand-in for NotificationController, the game's wrapper around the phone's local notifications
+// plug-in: keeps what is scheduled and prints it.
 using System;
 using System.Collections.Generic;
 

@@ -8,7 +8,7 @@ using UnityEngine;
 namespace TrueSync
 {
     [JsonConverter(typeof(FPJsonConverter))]
-    public struct FP : IEquatable<FP>, IComparable<FP>
+    public struct FP : IEquatable<FP>
     {
         private const int FractionBits = 32;
         private const double OneRaw = 4294967296.0;
@@ -24,13 +24,11 @@ namespace TrueSync
         public static readonly FP One = new FP(1L << FractionBits);
 
         public static implicit operator FP(int value) { return new FP((long)value << FractionBits); }
-        public static implicit operator FP(long value) { return new FP(value << FractionBits); }
         public static implicit operator FP(float value) { return (FP)(double)value; }
         public static implicit operator FP(double value) { return new FP((long)Math.Round(value * OneRaw)); }
         public static explicit operator float(FP value) { return (float)(value.raw / OneRaw); }
         public static explicit operator double(FP value) { return value.raw / OneRaw; }
         public static explicit operator int(FP value) { return (int)(value.raw >> FractionBits); }
-        public static explicit operator long(FP value) { return value.raw >> FractionBits; }
 
         public float AsFloat()
         {
@@ -42,7 +40,6 @@ namespace TrueSync
         public static FP operator -(FP a) { return new FP(-a.raw); }
         public static FP operator *(FP a, FP b) { return new FP((long)(((Int128)a.raw * b.raw) >> FractionBits)); }
         public static FP operator /(FP a, FP b) { return new FP((long)(((Int128)a.raw << FractionBits) / b.raw)); }
-        public static FP operator %(FP a, FP b) { return new FP(a.raw % b.raw); }
         public static bool operator ==(FP a, FP b) { return a.raw == b.raw; }
         public static bool operator !=(FP a, FP b) { return a.raw != b.raw; }
         public static bool operator <(FP a, FP b) { return a.raw < b.raw; }
@@ -53,7 +50,6 @@ namespace TrueSync
         public bool Equals(FP other) { return raw == other.raw; }
         public override bool Equals(object obj) { return obj is FP other && Equals(other); }
         public override int GetHashCode() { return raw.GetHashCode(); }
-        public int CompareTo(FP other) { return raw.CompareTo(other.raw); }
 
         public override string ToString()
         {
@@ -107,7 +103,6 @@ namespace TrueSync
         public static TSVector operator +(TSVector a, TSVector b) { return new TSVector(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static TSVector operator -(TSVector a, TSVector b) { return new TSVector(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static TSVector operator *(TSVector a, FP d) { return new TSVector(a.x * d, a.y * d, a.z * d); }
-        public static TSVector operator *(FP d, TSVector a) { return a * d; }
 
         public Vector3 ToVector()
         {

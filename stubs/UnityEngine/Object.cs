@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -121,6 +120,18 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>An object with these components; a RectTransform among them is its transform, as for UI objects.</summary>
+        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
+        {
+            foreach (Type type in components)
+            {
+                if (type != typeof(RectTransform))
+                {
+                    AddComponent(type);
+                }
+            }
+        }
+
         internal GameObject(string name, bool rectTransform)
         {
             this.name = name;
@@ -128,12 +139,6 @@ namespace UnityEngine
             transformValue.gameObject = this;
             components.Add(transformValue);
             Engine.Register(this);
-        }
-
-        /// <summary>Creates a UI object, whose transform is a RectTransform.</summary>
-        public static GameObject CreateUI(string name)
-        {
-            return new GameObject(name, true);
         }
 
         public Transform transform

@@ -129,14 +129,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        private static readonly bool print = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
+        private static readonly bool logging = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
 
         /// <summary>A development build, as Unity's build setting: UNITY_DEVELOPMENT_BUILD=1.</summary>
         public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") == "1"; } }
 
         public static void Log(object message)
         {
-            if (print)
+            if (logging)
             {
                 Console.Error.WriteLine(message);
             }

@@ -4,7 +4,7 @@ using TrueSync;
 using Xunit;
 
 /// <summary>
-/// The match rules that the jobs rest on: stacks, targets, fights, card commands and the AI's values.
+/// The match rules: stacks, targets, fights, card commands and the AI's values.
 /// </summary>
 public class RulesTests : World
 {
@@ -43,7 +43,7 @@ public class RulesTests : World
         Assert.False(segment.AddUnit(new Unit(Mod.Instance.GetUnitClass(1), 1, home.Stack, home.Stack, 1)));
 
         Segment next = road.Segments[1];
-        Unit enemy = NewUnit(1, 2, next);
+        NewUnit(1, 2, next);
         Assert.True(segment.IsEnemiesWith(next));
         Assert.False(next.AddUnit(new Unit(Mod.Instance.GetUnitClass(1), 1, home.Stack, home.Stack, 1)));
         Assert.True(next.IsEnemiesWith(home.Stack));

@@ -43,7 +43,6 @@ public class ViewTests : World
         Assert.Equal((home.Hitpoints / home.MaxHitpoints).AsFloat(), hp.fillAmount, 2);
         Assert.Equal(home.Owner.Color, hp.color);
 
-        Vector3 point = Camera.main.WorldToScreenPoint(home.transform.position);
         IEnumerator<bool> drag = Host.Execute("drag " + home.name + " " + neighbour.name).GetEnumerator();
         drag.MoveNext();
         Engine.Frame();
