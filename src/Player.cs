@@ -110,7 +110,7 @@ public class Player {
 
 
     /// <returns>if it has added a card to the hand</returns>
-    public bool GetHand() {
+    public bool FillHand() {
         if (Hand == null) {
             Hand = new List<Card>();
         }

@@ -511,7 +511,7 @@ public class TutorialController : MonoBehaviour
         Player localPlayer = GameStateManager.instance.gameState.GetPlayerByID(Player.singlePlayerID);
 
         this.unlockedCards = System.Math.Min(maxHandSize, 5);
-        localPlayer.GetHand(); // Forcefully drawing cards from deck so the tutorial can get their references
+        localPlayer.FillHand(); // Forcefully drawing cards from deck so the tutorial can get their references
     }
 
     private bool TestPrerequisite(TutorialPrerequisite preq)

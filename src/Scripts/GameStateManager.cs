@@ -140,7 +140,7 @@ public class GameStateManager : TrueSyncBehaviour
             controller.player.ActionPoints = Mod.Instance.MaximumActionPoint / 2;
             if (controller.player.Deck != null)
             {
-                controller.player.GetHand();
+                controller.player.FillHand();
             }
         }
 

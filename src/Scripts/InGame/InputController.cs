@@ -53,7 +53,7 @@ public class InputController : TrueSyncBehaviour
         if (player.Deck == null)
         {
             player.Deck = Mod.Instance.StoredDeck;
-            player.GetHand();
+            player.FillHand();
         }
         localPlayerController.RegisterPlayerName(DataManager.Instance.GetPlayerName());
         DataManager.Instance.LeaderBoardEntryData.RequestData(OnLeaderboardEntryFetched);

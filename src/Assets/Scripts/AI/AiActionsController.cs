@@ -284,7 +284,7 @@ public class AiActionsController : ActionsController
         }
 
         // Send player hand because we changed the deck
-        this.player.GetHand();
+        this.player.FillHand();
 
         RegisterPlayerName(player.Name);
     }
